@@ -561,8 +561,8 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
             item.Text = f.Name;
             // Icons are stored under the file name, which is unique within one folder, and the
             // item refers to them by that same key.
-            CurrentDirSmallImages.Images.Add(f.Name, FilesUtils.GetFileIcon(f.FullName, FilesUtils.FileIconSizes.Small));
-            CurrentDirSmallImages.Images.Add(f.Name, FilesUtils.GetFileIcon(f.FullName, FilesUtils.FileIconSizes.Large));
+            CurrentDirSmallImages.Images.Add(f.Name, FilesUtils.GetFileIcon(f.FullName, FilesUtils.FileIconSizes.SmallIcon));
+            CurrentDirLargeImages.Images.Add(f.Name, FilesUtils.GetFileIcon(f.FullName, FilesUtils.FileIconSizes.LargeIcon));
             item.ImageKey = f.Name;
             item.SubItems.Add(f.LastWriteTime.ToString("dd/MM/yyyy HH:mm"));
             item.SubItems.Add(FilesUtils.GetFileTypeDescription(f.Extension));

@@ -16,14 +16,14 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
         private global::System.Boolean InitializationInProgress = true;
         private global::System.Boolean EventsSuspended = true;
         private global::System.String _FileName = String.Empty;
-        private global::System.Boolean _CheckPathExists = true;
-        private global::System.String _DefaultExt = String.Empty;
+        protected global::System.Boolean _CheckPathExists = true;
+        protected global::System.String _DefaultExt = String.Empty;
         private global::System.String _Filter = String.Empty;
 
         private global::System.ComponentModel.IContainer components = null;
 
-        private global::System.Windows.Forms.ComboBox FileNamesField;
-        private global::System.Windows.Forms.Button OkButton;
+        protected global::System.Windows.Forms.ComboBox FileNamesField;
+        protected global::System.Windows.Forms.Button OkButton;
         private global::System.Windows.Forms.Button CloseButton;
         private global::System.Windows.Forms.Label FileNameLabel;
         private global::System.Windows.Forms.Panel panel1;
@@ -32,7 +32,7 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
         private global::System.Windows.Forms.Button NextButton;
         private global::System.Windows.Forms.Button ParentButton;
         private global::System.Windows.Forms.Button RefreshButton;
-        private FileSystemBrowser FSBrowser;
+        protected FileSystemBrowser FSBrowser;
         private global::System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
         private global::System.Windows.Forms.Panel panel2;
         private global::System.Windows.Forms.TextBox FolderPathField;
@@ -168,7 +168,7 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
 
             FSBrowser.EndInit();
         }
-        private void GotoSelectedPathAndCloseDialog()
+        protected virtual void GotoSelectedPathAndCloseDialog()
         {
             String InternalMessage = String.Format("Impossibile accedere al percroso: {0}", FileNamesField.Text);
             String Message = "Il percorso specificato non è un percorso valido";
@@ -299,7 +299,7 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
 
             return ToReturn.ToArray();
         }
-        private void LoadPath(String Path)
+        protected void LoadPath(String Path)
         {
             if (!FSBrowser.LoadPath(Path))
             {
@@ -314,7 +314,7 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
                 FSBrowser.Focus();
             }
         }
-        private void ShowErrorMessage(String message, String internalMessage, Exception ex, MessageBoxIcon icon)
+        protected void ShowErrorMessage(String message, String internalMessage, Exception ex, MessageBoxIcon icon)
         {
             FileSystemBrowser.FSBrowserRaisedErrorEventArgs Args = new FileSystemBrowser.FSBrowserRaisedErrorEventArgs(internalMessage, ex);
             ErrorRaising(this, Args);

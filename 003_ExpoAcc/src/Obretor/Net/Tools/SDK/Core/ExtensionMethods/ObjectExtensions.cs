@@ -17,7 +17,7 @@ namespace Obretor.Net.Tools.SDK.Core.ExtensionMethods
         {
             // The two flags choose independently whether properties and whether fields are copied,
             // so passing false for both leaves the destination unchanged.
-            ObjectsUtils.CopyMembers(v, destination, copyProperties, copyFields);
+            ObjectsUtils.CopyMembers(v, destination, v.GetType(), copyProperties, copyFields);
         }
 
         /// <summary>

@@ -432,6 +432,13 @@ namespace System {
             return true;
         }
 
+        /// <summary>
+        /// Restituisce true se la stringa è null, vuota o contiene solo spazi
+        /// </summary>
+        public static bool IsNullOrWhitespaces(this String value) {
+            return String.IsNullOrWhiteSpace(value);
+        }
+
         public static bool IsDate(this String source, String format) {
             if (((source == null) || (source.Trim() == String.Empty))) {
                 return false;
