@@ -225,15 +225,15 @@ namespace ExpoAcc
 
                 // Detraggo dal percorso dell'eseguibile la porzione [APP]
                 tmp = 1;
-                // Walks backwards from the second-to-last character to the nearest backslash and
+                // Walks backwards from the second-to-last character to the nearest separator and
                 // keeps everything up to and including it. For example, "C:\Obretor\APP\" (16
-                // chars) stops at tmp=4 and gives "C:\Obretor\". The path needs a backslash
+                // chars) stops at tmp=4 and gives "C:\Obretor\". The path needs a separator
                 // before its last character; otherwise Mid is eventually called with a start below
                 // 1 and raises.
                 while (PercorsoApplicazione.Length == 0)
                 {
                     ch = Strings.Mid(MySppDir, MySppDir.Length - tmp, 1);
-                    if (ch == @"\")
+                    if (ch == System.IO.Path.DirectorySeparatorChar.ToString())
                     {
                         PercorsoApplicazione = Strings.Left(MySppDir, MySppDir.Length - tmp);
                     }
@@ -461,7 +461,7 @@ namespace ExpoAcc
             }
             catch (AccessExport.InvalidAccFileHeaderException error)
             {
-                MyApp.Logs.AppendError(error, true);
+                MyApp.Logs.AppendError(error);
                 if (!MyApp.AppParams.CommandLineMode)
                 {
                     if (MessageBox.Show("Il file specificato in input non è corretto.\r\nSi desidera visualizzare gli errori rilevati?", My.MyProject.Application.Info.Title, MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
@@ -472,14 +472,14 @@ namespace ExpoAcc
             }
             catch (FileNotFoundException error)
             {
-                MyApp.Logs.AppendError(error, true);
+                MyApp.Logs.AppendError(error);
                 ShowAlertMessage("Esportazione fallita. Il file specificato non esiste.");
                 Environment.Exit(0);
             }
             catch (Exception error)
             {
                 ProjectData.SetProjectError(error);
-                MyApp.Logs.AppendError(error, true);
+                MyApp.Logs.AppendError(error);
                 // VB error numbers from the mapped exception: 9 comes from an index out of range
                 // (for example too few command-line words), and 62 from reading past end of file.
                 switch (Information.Err().Number)
@@ -604,7 +604,7 @@ namespace ExpoAcc
                     expoAccObretorDataStringBuilder.AppendFormat("@VERSIONE={0}.{1}.{2}", My.MyProject.Application.Info.Version.Major, My.MyProject.Application.Info.Version.Minor, My.MyProject.Application.Info.Version.Revision).AppendLine();
 
                     // CASO DI INSTALLAZIONE SENZA TERMINALE
-                    using (var oStreamReader = ObretorUtils.File.OpenAbalTextFile(nomeFile))
+                    using (var oStreamReader = ObretorUtils.File.OpenAbalTextFileReader(nomeFile))
                     {
                         while (oStreamReader.Peek() >= 0)
                         {
@@ -663,7 +663,7 @@ namespace ExpoAcc
                 if (reportProgressDelegate != null)
                 {
                     var compactingStatus = AccessExport.ExportService.ExportStatuses.DatabaseCompacting;
-                    int currentLine = 0;
+                    long currentLine = 0;
                     int totalLinesCount = 0;
                     reportProgressDelegate(ref compactingStatus, ref currentLine, ref totalLinesCount);
                 }
@@ -840,7 +840,7 @@ namespace ExpoAcc
             }
             catch (Exception error)
             {
-                MyApp.Logs.AppendError(error, true);
+                MyApp.Logs.AppendError(error);
             }
         }
 
@@ -933,7 +933,7 @@ namespace ExpoAcc
             }
             catch (Exception error)
             {
-                MyApp.Logs.AppendError(error, true);
+                MyApp.Logs.AppendError(error);
                 throw;
             }
             finally
@@ -986,7 +986,7 @@ namespace ExpoAcc
             catch (Exception error)
             {
                 ProjectData.SetProjectError(error);
-                MyApp.Logs.AppendError(error, true);
+                MyApp.Logs.AppendError(error);
                 // Error 521 means the clipboard could not be opened; that case is logged and the
                 // wait ends quietly. Any other error propagates.
                 if (Information.Err().Number != 521)
@@ -1163,7 +1163,7 @@ namespace ExpoAcc
             }
         }
 
-        private void ExportWorker_InternalProgressChanged(ref AccessExport.ExportService.ExportStatuses status, ref int CurrentLine, ref int TotalLinesCount)
+        private void ExportWorker_InternalProgressChanged(ref AccessExport.ExportService.ExportStatuses status, ref long CurrentLine, ref int TotalLinesCount)
         {
             var exportWorkerProgressInfo = new ExportWorkerProgressInfo();
             switch (status)
@@ -1185,7 +1185,7 @@ namespace ExpoAcc
                     break;
             }
 
-            exportWorkerProgressInfo.CurrentLine = CurrentLine;
+            exportWorkerProgressInfo.CurrentLine = (int)CurrentLine;
             exportWorkerProgressInfo.TotalLinesCount = TotalLinesCount;
 
             // The percentage argument is unused (always 0); the UI side computes its own value
@@ -1232,7 +1232,7 @@ namespace ExpoAcc
                     case ExportWorkerCompletedInfo.CompletionStatues.Failed:
                         {
                             ReportProgress("Operazione fallita", string.Empty);
-                            MyApp.Logs.AppendError(exportWorkerCompletedInfo.RaisedException, true);
+                            MyApp.Logs.AppendError(exportWorkerCompletedInfo.RaisedException);
                             if (!MyApp.AppParams.CommandLineMode)
                             {
                                 var endTime = DateTime.Now;
@@ -1328,7 +1328,7 @@ namespace ExpoAcc
             catch (Exception exw)
             {
                 // Errors while finishing are logged only.
-                MyApp.Logs.AppendError(exw, true);
+                MyApp.Logs.AppendError(exw);
             }
         }
 

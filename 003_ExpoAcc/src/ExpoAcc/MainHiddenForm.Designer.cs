@@ -19,6 +19,7 @@ namespace ExpoAcc
 		{
 			Load += new System.EventHandler(Form_Load);
 			FormClosing += new System.Windows.Forms.FormClosingEventHandler(MainHiddenForm_FormClosing);
+			MyApp.ProgressDialog.CloseDialogRequested += new System.EventHandler(ProgressDialog_CloseDialogRequested);
 			__ENCAddToList(this);
 			
 			this.StartTime = System.DateTime.Now;
@@ -133,7 +134,7 @@ namespace ExpoAcc
 				int i = 1;
 				do {
 					string tmpA = Strings.Mid(tmppath, tmppath.Length - i, 1);
-					if (Operators.CompareString(tmpA, @"\", false) == 0)
+					if (Operators.CompareString(tmpA, System.IO.Path.DirectorySeparatorChar.ToString(), false) == 0)
 					{
 						PathDirCorrente = Strings.Left(tmppath, tmppath.Length - i);
 					}

@@ -2,9 +2,8 @@ using System;
 using System.Data.OleDb;
 using System.Data;
 using Microsoft.VisualBasic;
-using System.Data.SqlClient;
 using System.Windows.Forms;
-using Obretor.Net.Tools.SDK.Core.Extensions;
+using Obretor.Net.Tools.SDK.Core.ExtensionMethods;
 
 using System.Runtime.InteropServices;
 using Obretor.Net.Tools.SDK.Core.Configuration;

@@ -145,7 +145,7 @@ namespace ExpoAcc.AccessExport
                 throw new InvalidAccFileHeaderException();
             }
 
-            _Header = new AccFileHeader(ExecOnTerminal, fileTypesHeader, fileFieldsHeader);
+            _Header = new AccFileHeader(ExecOnTerminal, fileFieldsHeader, fileTypesHeader);
             _Initialized = true;
         }
 

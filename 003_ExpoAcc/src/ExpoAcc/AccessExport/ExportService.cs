@@ -341,15 +341,15 @@ namespace ExpoAcc.AccessExport
 
                     switch (fieldDef.AccessFieldType)
                     {
-                        case DbFieldDefinition.AccessFieldTypes.Text:
+                        case DbFieldDefinition.AccessFieldTypes.StringType:
                             mTable.Fields.Append(mTable.CreateField(fieldDef.Name.Replace(".", ","), DAO.DataTypeEnum.dbText, fieldDef.FieldLength));
                             break;
 
-                        case DbFieldDefinition.AccessFieldTypes.Floating:
+                        case DbFieldDefinition.AccessFieldTypes.DoubleType:
                             mTable.Fields.Append(mTable.CreateField(fieldDef.Name.Replace(".", ","), DAO.DataTypeEnum.dbDouble));
                             break;
 
-                        case DbFieldDefinition.AccessFieldTypes.Date:
+                        case DbFieldDefinition.AccessFieldTypes.DateType:
                             mTable.Fields.Append(mTable.CreateField(fieldDef.Name.Replace(".", ","), DAO.DataTypeEnum.dbDate));
                             break;
 
@@ -709,7 +709,7 @@ namespace ExpoAcc.AccessExport
             switch (FieldDefinition.ObretorFieldType)
             {
 
-                case DbFieldDefinition.ObretorFieldTypes.Integer:
+                case DbFieldDefinition.ObretorFieldTypes.NumericInteger:
                     TO_PARSE = TO_PARSE.Replace(".", ",");
                     if ((double.TryParse(TO_PARSE, NumberStyles.Number, UsualCI, out double tempInt)))
                         VALUE = tempInt.ToString(System.Globalization.CultureInfo.InvariantCulture);
@@ -717,7 +717,7 @@ namespace ExpoAcc.AccessExport
                         VALUE = "0";
                     break;
 
-                case DbFieldDefinition.ObretorFieldTypes.double1:
+                case DbFieldDefinition.ObretorFieldTypes.NumericOneDecimal:
                     TO_PARSE = TO_PARSE.Replace(".", ",");
                     if ((double.TryParse(TO_PARSE, NumberStyles.Number, UsualCI, out double tempDouble1)))
                         VALUE = tempDouble1.ToString("##0.0", System.Globalization.CultureInfo.InvariantCulture);
@@ -725,7 +725,7 @@ namespace ExpoAcc.AccessExport
                         VALUE = "0";
                     break;
 
-                case DbFieldDefinition.ObretorFieldTypes.double2:
+                case DbFieldDefinition.ObretorFieldTypes.NumericTwoDecimal:
                     TO_PARSE = TO_PARSE.Replace(".", ",");
                     if ((double.TryParse(TO_PARSE, NumberStyles.Number, UsualCI, out double tempDouble2)))
                         VALUE = tempDouble2.ToString("##0.00", System.Globalization.CultureInfo.InvariantCulture);
@@ -733,7 +733,7 @@ namespace ExpoAcc.AccessExport
                         VALUE = "0";
                     break;
 
-                case DbFieldDefinition.ObretorFieldTypes.double3:
+                case DbFieldDefinition.ObretorFieldTypes.NumericThreeDecimal:
                     TO_PARSE = TO_PARSE.Replace(".", ",");
                     if ((double.TryParse(TO_PARSE, NumberStyles.Number, UsualCI, out double tempDouble3)))
                         VALUE = tempDouble3.ToString("##0.000", System.Globalization.CultureInfo.InvariantCulture);
@@ -741,7 +741,7 @@ namespace ExpoAcc.AccessExport
                         VALUE = "0";
                     break;
 
-                case DbFieldDefinition.ObretorFieldTypes.double4:
+                case DbFieldDefinition.ObretorFieldTypes.NumericFourDecimal:
                     TO_PARSE = TO_PARSE.Replace(".", ",");
                     if ((double.TryParse(TO_PARSE, NumberStyles.Number, UsualCI, out double tempDouble4)))
                         VALUE = tempDouble4.ToString("##0.0000", System.Globalization.CultureInfo.InvariantCulture);
@@ -749,7 +749,7 @@ namespace ExpoAcc.AccessExport
                         VALUE = "0";
                     break;
 
-                case DbFieldDefinition.ObretorFieldTypes.double5:
+                case DbFieldDefinition.ObretorFieldTypes.NumericFiveDecimal:
                     TO_PARSE = TO_PARSE.Replace(".", ",");
                     if ((double.TryParse(TO_PARSE, NumberStyles.Number, UsualCI, out double tempDouble5)))
                         VALUE = tempDouble5.ToString("##0.00000", System.Globalization.CultureInfo.InvariantCulture);
@@ -757,7 +757,7 @@ namespace ExpoAcc.AccessExport
                         VALUE = "0";
                     break;
 
-                case DbFieldDefinition.ObretorFieldTypes.double6:
+                case DbFieldDefinition.ObretorFieldTypes.NumericSixDecimal:
                     TO_PARSE = TO_PARSE.Replace(".", ",");
                     if ((double.TryParse(TO_PARSE, NumberStyles.Number, UsualCI, out double tempDouble6)))
                         VALUE = tempDouble6.ToString("##0.000000", System.Globalization.CultureInfo.InvariantCulture);
@@ -765,7 +765,7 @@ namespace ExpoAcc.AccessExport
                         VALUE = "0";
                     break;
 
-                case DbFieldDefinition.ObretorFieldTypes.double7:
+                case DbFieldDefinition.ObretorFieldTypes.NumericSevenDecimal:
                     TO_PARSE = TO_PARSE.Replace(".", ",");
                     if ((double.TryParse(TO_PARSE, NumberStyles.Number, UsualCI, out double tempDouble7)))
                         VALUE = tempDouble7.ToString("##0.0000000", System.Globalization.CultureInfo.InvariantCulture);
@@ -773,15 +773,15 @@ namespace ExpoAcc.AccessExport
                         VALUE = "0";
                     break;
 
-                case DbFieldDefinition.ObretorFieldTypes.double8:
+                case DbFieldDefinition.ObretorFieldTypes.NumericEightDecimal:
                     TO_PARSE = TO_PARSE.Replace(".", ",");
                     if ((double.TryParse(TO_PARSE, NumberStyles.Number, UsualCI, out double tempDouble8)))
-                        VALUE = tempDouble8.ToString("##0.0000000", System.Globalization.CultureInfo.InvariantCulture);
+                        VALUE = tempDouble8.ToString("##0.00000000", System.Globalization.CultureInfo.InvariantCulture);
                     else
                         VALUE = "0";
                     break;
 
-                case DbFieldDefinition.ObretorFieldTypes.double9:
+                case DbFieldDefinition.ObretorFieldTypes.NumericDecimal:
                     TO_PARSE = TO_PARSE.Replace(".", ",");
                     if ((double.TryParse(TO_PARSE, NumberStyles.Number, UsualCI, out double tempDouble9)))
                         VALUE = tempDouble9.ToString(System.Globalization.CultureInfo.InvariantCulture);
@@ -789,7 +789,7 @@ namespace ExpoAcc.AccessExport
                         VALUE = "0";
                     break;
 
-                case DbFieldDefinition.ObretorFieldTypes.Char:
+                case DbFieldDefinition.ObretorFieldTypes.StringType:
                     if (!String.IsNullOrEmpty(TO_PARSE))
                     {
                         if ((AccFileValue.Length > FieldDefinition.FieldLength))
@@ -805,7 +805,7 @@ namespace ExpoAcc.AccessExport
                     }
                     break;
 
-                case DbFieldDefinition.ObretorFieldTypes.Dati:
+                case DbFieldDefinition.ObretorFieldTypes.DateType:
                     string format;
                     if (TO_PARSE.Length != 8)
                         format = "dd\\/MM\\/yyyy";
