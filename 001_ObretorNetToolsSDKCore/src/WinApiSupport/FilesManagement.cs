@@ -15,8 +15,9 @@ namespace Obretor.Net.Tools.SDK.Core.WinApiSupport.FilesManagement {
         public static Icon GetLargeIcon(string FilePath) => GetIcon(FilePath, 32);
 
         private static Icon GetIcon(string FilePath, int Size) {
-            using (Icon associated = Icon.ExtractAssociatedIcon(FilePath)) {
-                return new Icon(associated, Size, Size);
+            using (Icon associated = Icon.ExtractAssociatedIcon(FilePath))
+            using (Bitmap sized = new Bitmap(associated.ToBitmap(), Size, Size)) {
+                return Icon.FromHandle(sized.GetHicon());
             }
         }
     }
