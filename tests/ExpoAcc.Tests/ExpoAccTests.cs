@@ -31,6 +31,22 @@ namespace ExpoAcc.Tests
             }
         }
 
+        [Fact]
+        public void GenericExportWritesACommandForArtInsteadOfStartingTheStatistics()
+        {
+            using (Installation app = new Installation())
+            {
+                app.CopyStub("STATISTICHE.EXE");
+                app.Ini("expoacc.ini", "[altro]\r\nlanciaStatisticheConART=si\r\n");
+
+                app.Run("BIG " + app.Sample("big.acc"));
+
+                string command = Path.Combine(app.Root, "config", "Braranex", "Obretor", "RemoteTasks", "Client", "CommandsToRun", "Statistiche_big.cmd");
+                Assert.Equal(Path.Combine(app.AppDir, "STATISTICHE.EXE"), File.ReadAllText(command).Replace('\\', '/'));
+                Assert.False(File.Exists(Path.Combine(app.AppDir, "STATISTICHE.log")));
+            }
+        }
+
         [Theory]
         [InlineData("ESP", "esp.acc", 14, 1)]
         [InlineData("PRA", "pra.acc", 6, 2)]

@@ -79,6 +79,8 @@ namespace ExpoAcc.Tests
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            // The program's application data folder (ApplicationData) stays inside the installation
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(Root, "config");
             info.EnvironmentVariables["PATH"] = Path.Combine(RepoRoot, "stubs") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
             Process process = Process.Start(info);
             process.OutputDataReceived += (s, e) => { };
