@@ -254,6 +254,9 @@ namespace ExpoAcc.Tests
             Assert.Equal(ItalianIbanUtils.IbanValidationReturnCodes.InvalidLength, ItalianIbanUtils.ValidateItalianIBAN("IT60X05428"));
             Assert.Equal(ItalianIbanUtils.IbanValidationReturnCodes.InvalidCountryCode, ItalianIbanUtils.ValidateItalianIBAN("FR60X0542811101000000123456"));
             Assert.Equal(ItalianIbanUtils.BbanValidationReturnCodes.InvalidLength, ItalianIbanUtils.ValidateItalianBBAN("X05428"));
+            Assert.Equal(ItalianIbanUtils.BbanValidationReturnCodes.BbanIsValid, ItalianIbanUtils.ValidateItalianBBAN("X0542811101000000123456"));
+            Assert.Equal(ItalianIbanUtils.BbanValidationReturnCodes.InvalidControlCodeCheck, ItalianIbanUtils.ValidateItalianBBAN("Y0542811101000000123456"));
+            Assert.Equal("X", ItalianIbanUtils.CalculateCin("X0542811101000000123456"));
             Assert.Equal("X", ItalianIbanUtils.CalculateCin("05428", "11101", "000000123456"));
         }
 
@@ -269,10 +272,16 @@ namespace ExpoAcc.Tests
         [Fact]
         public void EachLoggingServiceWritesItsFile()
         {
-            using (DailyLoggingService daily = DailyLoggingService.GetNew(Folder, "giorno", "", "log"))
+            using (DailyLoggingService daily = DailyLoggingService.GetNew(Folder, "giorno", "_x.", "log"))
             {
                 daily.AppendInfo("messaggio giornaliero");
-                Assert.Contains("messaggio giornaliero", File.ReadAllText(daily.CurrentLogFilePath));
+                daily.AppendFormatDebug("debug {0}", "giornaliero");
+                daily.AppendError("errore giornaliero", new Exception("boom"));
+                string text = File.ReadAllText(daily.CurrentLogFilePath);
+                Assert.EndsWith("_x.log", daily.CurrentLogFilePath);
+                Assert.Contains("messaggio giornaliero", text);
+                Assert.Contains("DEBUG\tdebug giornaliero", text);
+                Assert.DoesNotContain("boomSystem.Exception", text);
             }
 
             SingleFileLoggingService single = SingleFileLoggingService.GetNew(Folder, "unico", ".log");
@@ -280,15 +289,32 @@ namespace ExpoAcc.Tests
             single.Dispose();
             Assert.Contains("causa", File.ReadAllText(Path.Combine(Folder, "unico.log")));
 
-            IGenericLoggingService indented = IndentedTabbedFilesLoggingService.GetNew(new IndentedTabbedFilesLoggingServiceSettings(Path.Combine(Folder, "ind"), "ind", "", ".log"));
+            IndentedTabbedFilesLoggingServiceSettings withUser = new IndentedTabbedFilesLoggingServiceSettings(Path.Combine(Folder, "ind"), "ind", "", ".log");
+            withUser.LogConfiguration.WriteUserName = true;
+            IGenericLoggingService indented = IndentedTabbedFilesLoggingService.GetNew(withUser);
             indented.AppendAlert("avviso rientrato");
             indented.Dispose();
-            Assert.Contains("avviso rientrato", File.ReadAllText(Directory.GetFiles(Path.Combine(Folder, "ind")).Single()));
+            string[] indentedLines = File.ReadAllLines(Directory.GetFiles(Path.Combine(Folder, "ind")).Single());
+            Assert.Equal("[DATE]\t[TIME]\t[TYPE]\t[USER]\t[MESSAGE]", indentedLines[0]);
+            Assert.EndsWith("\tavviso rientrato", indentedLines[1]);
 
             IGenericLoggingService csv = CsvFilesLoggingService.GetNew(new CsvFilesLoggingServiceSettings(Path.Combine(Folder, "csv"), "csv", "", ".csv"));
             csv.AppendFormatAlert("riga {0}", "csv");
+            csv.AppendInfo("File \"a;b\" not found");
+            csv.AppendInfo("say \"hi\"");
             csv.Dispose();
-            Assert.Contains("riga csv", File.ReadAllText(Directory.GetFiles(Path.Combine(Folder, "csv")).Single()));
+            string csvText = File.ReadAllText(Directory.GetFiles(Path.Combine(Folder, "csv")).Single());
+            Assert.Contains("riga csv", csvText);
+            Assert.Contains(";\"File \"\"a;b\"\" not found\"", csvText);
+            Assert.Contains(";\"say \"\"hi\"\"\"", csvText);
+
+            // Written directly, without the queue, a 1kB log still rolls into archived files
+            CsvFilesLoggingServiceSettings direct = new CsvFilesLoggingServiceSettings(Path.Combine(Folder, "roll"), "roll", "", ".csv") { DoNotUseQueue = true, MaximumFileSize = "1kB" };
+            IGenericLoggingService rolling = CsvFilesLoggingService.GetNew(direct);
+            for (int i = 0; i < 70; i++)
+                rolling.AppendInfo("riga numero " + i + " scritta senza coda");
+            rolling.Dispose();
+            Assert.True(Directory.GetFiles(Path.Combine(Folder, "roll")).Length > 1);
 
             using (IGenericLoggingService none = new GenericNullLoggingService())
                 none.AppendError("niente");

@@ -196,8 +196,6 @@ namespace ExpoAcc.Tests
             using (Installation app = new Installation())
             {
                 app.CopyStub("STATISTICHE.EXE");
-                // The dialog opens in the sibling folder named as the code writes it
-                Directory.CreateDirectory(Path.Combine(app.Root, "temp"));
                 using (Process process = app.Start("I " + app.Sample("big.acc")))
                 {
                     Installation.Xdo("search --sync --name ^Selezionare.il.nome");

@@ -13,7 +13,7 @@ namespace ExpoAcc.Tests
 {
     /// <summary>
     /// A fresh copy of the built program in the layout it expects: Root/app holds ExpoAcc.exe,
-    /// Root/Temp the temporary databases. The program is started as a user would.
+    /// the build's sibling folders (Temp, temp) beside it. The program is started as a user would.
     /// </summary>
     internal sealed class Installation : IDisposable
     {
@@ -32,7 +32,8 @@ namespace ExpoAcc.Tests
             foreach (string file in Directory.GetFiles(build))
                 File.Copy(file, Path.Combine(AppDir, Path.GetFileName(file)));
             if (withTempFolder)
-                Directory.CreateDirectory(TempDir);
+                foreach (string folder in Directory.GetDirectories(Path.GetDirectoryName(build)).Where(f => Path.GetFileName(f) != "net48"))
+                    Directory.CreateDirectory(Path.Combine(Root, Path.GetFileName(folder)));
         }
 
         private static string FindRepoRoot()

@@ -170,18 +170,10 @@ namespace Obretor.Net.Tools.SDK.Core.Financials {
 
             try {
 
-                // Uses the same rotation and mod-97 == 1 test as the IBAN path, applied to the 23
-                // BBAN characters.
-                string iban = GetIbanControlCode(ibanValueOLD);
+                // The CIN (first character) must equal the one computed from ABI, CAB and account.
+                string cin = CalculateCin(ibanValueOLD.Substring(L_CIN, L_ABI), ibanValueOLD.Substring(L_CIN + L_ABI, L_CAB), ibanValueOLD.Substring(L_CIN + L_ABI + L_CAB));
 
-                while (iban.Length > 6) {
-                    int tt = int.Parse(iban.Substring(0, 6)) % 97;
-                    iban = tt.ToString() + iban.Substring(6);
-                }
-
-                int tempValue = int.Parse(iban) % 97;
-
-                if (tempValue != 1) {
+                if (ibanValueOLD.Substring(0, L_CIN) != cin) {
                     return BbanValidationReturnCodes.InvalidControlCodeCheck;
                 }
 

@@ -424,8 +424,9 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
         public void Flush(bool flushAll)
         {
             // A flush that is already running, or an empty queue, makes a second call return at
-            // once, so calls that overlap do not run twice.
-            if (flushInProgress || logsCache.Count == 0)
+            // once, so calls that overlap do not run twice. Without the queue, entries are already
+            // written and only the archiving below is left to do.
+            if (flushInProgress || (logsCache.Count == 0 && !_Settings.DoNotUseQueue))
             {
                 return;
             }

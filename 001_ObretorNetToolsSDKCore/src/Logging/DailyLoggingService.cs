@@ -53,7 +53,7 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
             this._FilePrefix = FilePrefix;
 
             this._FileSuffix = FileSuffix.TrimEnd();
-            if (!this._FileSuffix.EndsWith("."))
+            if (this._FileSuffix.EndsWith("."))
                 this._FileSuffix = this._FileSuffix.TrimEnd('.');
 
             this._Extension = Extension.Trim();
@@ -98,6 +98,7 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
 
         public virtual void AppendDebug(string msg)
         {
+            Append(LogTypes.DebugLog, msg);
         }
 
         public virtual void AppendDebug(string msg, bool logMethodName)
@@ -145,7 +146,7 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
             string methodName = GetPreviousMethodName(MethodInfo.GetCurrentMethod());
 
             StringBuilder msg = new StringBuilder();
-            msg.AppendFormat("[{0}]\n{1}", methodName, ex.Message);
+            msg.AppendFormat("[{0}]\n{1}", methodName, ex.Message).AppendLine();
             msg.AppendLine(ex.ToString());
 
             Append(LogTypes.ErrorLog, msg.ToString());
@@ -158,7 +159,7 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
             string methodName = GetPreviousMethodName(MethodInfo.GetCurrentMethod());
 
             StringBuilder message = new StringBuilder();
-            message.AppendFormat("[{0}]\n{1}\n{2}", methodName, msg, ex.Message);
+            message.AppendFormat("[{0}]\n{1}\n{2}", methodName, msg, ex.Message).AppendLine();
             message.AppendLine(ex.ToString());
 
             Append(LogTypes.ErrorLog, message.ToString());

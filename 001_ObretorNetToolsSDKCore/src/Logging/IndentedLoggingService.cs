@@ -49,7 +49,7 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
 		/// <summary>
 		/// Esprime la dimensione default in byte per i logs files
 		/// </summary>
-		internal const int DEFAULT__MAXIMUM_FILE_SIZE_IN_BYTES = 1048576;
+		internal const int DEFAULT__MAXIMUM_FILE_SIZE_IN_BYTES = 10485760;
 
 		/// <summary>
 		/// Esprime l'extension default dei file di logging
@@ -839,8 +839,11 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
 				sgrb.Append("[TYPE]\t");
 			}
 
-			// The header never has a [USER] column, although GenerateLog writes the user name when
-			// WriteUserName is set, so the columns can shift.
+			if (this._Settings.LogConfiguration.WriteUserName)
+			{
+				sgrb.Append("[USER]\t");
+			}
+
 			sgrb.Append("[MESSAGE]");
 
 			return sgrb.ToString();
@@ -1123,15 +1126,15 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
 			if (this.replacementStringWhenEqualToFieldsSeparator != null)
 			{
 				// A replacement that has no ';' removes every semicolon, so the quoting step below
-				// is only reached for newlines.
+				// is only reached for quotes and newlines.
 				message = message.Replace(";", this.replacementStringWhenEqualToFieldsSeparator);
 			}
 
-			// Each quote becomes three quotes, so a"b becomes a"""b.
-			message = message.Replace("\"", "\"\"\"");
-			// Messages holding a separator or a line break are wrapped in quotes so they stay a
-			// single CSV field.
-			if (message.IndexOf(';') >= 0 || message.IndexOf("\r") >= 0 || message.IndexOf("\n") >= 0)
+			// Each quote is doubled, so a"b becomes a""b.
+			message = message.Replace("\"", "\"\"");
+			// Messages holding a separator, a quote or a line break are wrapped in quotes so they
+			// stay a single CSV field.
+			if (message.IndexOf(';') >= 0 || message.IndexOf('"') >= 0 || message.IndexOf("\r") >= 0 || message.IndexOf("\n") >= 0)
 			{
 				// The message is trimmed before quoting, so leading and trailing line breaks do
 				// not end up inside the quotes.
