@@ -77,16 +77,14 @@ namespace ExpoAcc.Tests
         public Process Start(string arguments)
         {
             ProcessStartInfo info = new ProcessStartInfo("mono", Path.Combine(AppDir, "ExpoAcc.exe") + " " + arguments);
+            // Its output is not read: a pending read on a closed pipe of a disposed process can take
+            // bytes from whatever file reuses that descriptor (Mono), and File.Copy then spins.
             info.UseShellExecute = false;
-            info.RedirectStandardOutput = true;
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             // The program's application data folder (ApplicationData) stays inside the installation
             info.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(Root, "config");
             info.EnvironmentVariables["PATH"] = Path.Combine(RepoRoot, "stubs") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH");
-            Process process = Process.Start(info);
-            process.OutputDataReceived += (s, e) => { };
-            process.BeginOutputReadLine();
-            return process;
+            return Process.Start(info);
         }
 
         /// <summary>
