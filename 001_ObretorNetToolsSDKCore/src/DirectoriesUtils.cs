@@ -19,8 +19,8 @@ namespace Obretor.Net.Tools.SDK.Core
         public static void CopyAsSubDirectory(string DirectoryPath, string DestinationPath, bool Overwrite, bool Recoursive)
         {
 			// Path.GetFileName of "C:\\a\\b" gives "b", so the copy lands in DestinationPath\\b. A
-			// trailing separator on the source yields an empty name.
-			string CopyDirectoryPath = PathsUtils.CombineWinPath(DestinationPath, Path.GetFileName(DirectoryPath));
+			// trailing separator on the source is dropped first, so "C:\\a\\b\\" gives "b" too.
+			string CopyDirectoryPath = PathsUtils.CombineWinPath(DestinationPath, Path.GetFileName(DirectoryPath.TrimEnd('\\', '/')));
 			Copy(DirectoryPath, CopyDirectoryPath, Overwrite, Recoursive);
         }
 
@@ -42,6 +42,10 @@ namespace Obretor.Net.Tools.SDK.Core
 				throw new DirectoryNotFoundException("Source directory does not exist or could not be found: "
 					+ DirectoryPath);
 			}
+
+			// get all recoursive directories inside the directory, before the destination is made,
+			// so a destination inside the source is not copied into itself
+			DirectoryInfo[] subDirs = dir.GetDirectories();
 
 			// Check if the path exists
 			if (!destinationDir.Exists)
@@ -65,14 +69,10 @@ namespace Obretor.Net.Tools.SDK.Core
 
 			if (Recoursive)
 			{
-				// get all recoursive directories inside the directory
-				DirectoryInfo[] subDirs = dir.GetDirectories();
-
 				// copy each directory into a new directory
 				foreach (DirectoryInfo subdir in subDirs)
 				{
-					// Each subfolder maps to the same name under the destination. The recursion
-					// has no guard against a destination placed inside the source.
+					// Each subfolder maps to the same name under the destination.
 					Copy(subdir.FullName, PathsUtils.CombineWinPath(DestinationPath, subdir.Name), Overwrite, Recoursive);
 				}
 			}
@@ -91,9 +91,8 @@ namespace Obretor.Net.Tools.SDK.Core
 				return false;
 			}
 
-			// Only path characters are checked. Characters such as ':' or '*' are valid in paths
-			// but not in file names, so they pass.
-			char[] invalidChars = Path.GetInvalidPathChars();
+			// A folder name follows the file name rules, so separators, ':' or '*' are refused.
+			char[] invalidChars = Path.GetInvalidFileNameChars();
 			foreach (char c in DirectoryName.ToCharArray())
 			{
 				foreach (char i in invalidChars)

@@ -18,9 +18,9 @@ namespace Obretor.Net.Tools.SDK.Core
 		public static double TruncateDecimal(double value, int precision)
 		{
 			// The invariant culture always writes the separator as a dot, so the scan below never
-			// depends on the thread culture; values printed in exponent form are cut as text, so
-			// the exponent is lost.
-			string _sValue = value.ToString(CultureInfo.InvariantCulture);
+			// depends on the thread culture; the fixed-point pattern keeps small values out of
+			// exponent form, so 1.5E-05 is cut as 0.0000150.
+			string _sValue = value.ToString("0." + new string('#', 340), CultureInfo.InvariantCulture);
 			StringBuilder sbValue = new StringBuilder();
 			char decimalSeparator = CultureInfo.InvariantCulture.NumberFormat.NumberDecimalSeparator.ToCharArray()[0];
 			bool decimalSeparatorFoundedBefore = false;
@@ -86,9 +86,10 @@ namespace Obretor.Net.Tools.SDK.Core
         public static double RoundUp(double value, int decimals)
         {
             // Scale, ceiling, unscale: 2.345 * 100 = 234.5, ceiling 235, divided by 100 gives
-            // 2.35. Negative values move toward zero, so -2.345 gives -2.34.
+            // 2.35. Negative values move toward zero, so -2.345 gives -2.34. The scaled value is
+            // taken to the 15 digits a double holds, so 1.1 * 100 = 110.00000000000001 counts as 110.
             double dp = Math.Pow(10, Convert.ToDouble(decimals));
-            return Math.Ceiling(value * dp) / dp;    
+            return Math.Ceiling(double.Parse((value * dp).ToString("G15", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture)) / dp;    
         }
 
 		/// <summary>

@@ -80,10 +80,11 @@ namespace Obretor.Net.Tools.SDK.Core
                     try
                     {
                         //Obtener respuesta del servidor HTTP
-                        HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse();
-
-                        //Obtener resultado de la comprobación
-                        result = httpResponse.StatusCode == HttpStatusCode.OK;
+                        using (HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse())
+                        {
+                            //Obtener resultado de la comprobación
+                            result = httpResponse.StatusCode == HttpStatusCode.OK;
+                        }
 
                     }
                     catch (Exception ex)
@@ -114,10 +115,11 @@ namespace Obretor.Net.Tools.SDK.Core
                     try
                     {
                         //Obtener respuesta del servidor FTP
-                        FtpWebResponse ftpResponse = (FtpWebResponse)ftpRequest.GetResponse();
-
-                        //Obtener resultado de la comprobación
-                        result = ftpResponse.StatusCode == FtpStatusCode.FileStatus;
+                        using (FtpWebResponse ftpResponse = (FtpWebResponse)ftpRequest.GetResponse())
+                        {
+                            //Obtener resultado de la comprobación
+                            result = ftpResponse.StatusCode == FtpStatusCode.FileStatus;
+                        }
 
                     }
                     catch (Exception ex)

@@ -84,13 +84,13 @@ namespace Obretor.Net.Tools.SDK.Core
 			if (copyProperties)
 			{
 				// Members are taken from matchType, not from the runtime types, so only members
-				// declared on matchType or its bases are copied; a null matchType makes
-				// GetProperties throw.
-				foreach (PropertyInfo destinationPropInfo in matchType.GetProperties())
+				// declared on matchType or its bases are copied; a null matchType takes each
+				// object's own type.
+				foreach (PropertyInfo destinationPropInfo in (matchType ?? destType).GetProperties())
 				{
 					if (destinationPropInfo.CanWrite)
 					{
-						foreach (PropertyInfo sourcePropInfo in matchType.GetProperties())
+						foreach (PropertyInfo sourcePropInfo in (matchType ?? srcType).GetProperties())
 						{
 							// A property is copied only when readable and when name and type match
 							// exactly; read-only destination properties were skipped above.
@@ -111,12 +111,12 @@ namespace Obretor.Net.Tools.SDK.Core
 			if (copyFields)
 			{
 				// GetFields returns only public fields; readonly fields are still set through
-				// reflection.
-				foreach (FieldInfo destinationFieldInfo in matchType.GetFields())
+				// reflection, while constants cannot be set and are skipped.
+				foreach (FieldInfo destinationFieldInfo in (matchType ?? destType).GetFields())
 				{
-					foreach (FieldInfo sourceFieldInfo in matchType.GetFields())
+					foreach (FieldInfo sourceFieldInfo in (matchType ?? srcType).GetFields())
 					{
-						if (sourceFieldInfo.Name == destinationFieldInfo.Name &&
+						if (!destinationFieldInfo.IsLiteral && sourceFieldInfo.Name == destinationFieldInfo.Name &&
 							object.ReferenceEquals(sourceFieldInfo.FieldType, destinationFieldInfo.FieldType))
 						{
 							destinationFieldInfo.SetValue(destinationObj, sourceFieldInfo.GetValue(sourceObj));
@@ -162,12 +162,12 @@ namespace Obretor.Net.Tools.SDK.Core
 
 		public static string ConvertToXML(object obj, bool omitXmlDeclaration, Encoding textEncoding)
 		{
-			return ConvertToXML(obj, omitXmlDeclaration, false, Encoding.UTF8, false);
+			return ConvertToXML(obj, omitXmlDeclaration, false, textEncoding, false);
 		}
 
 		public static string ConvertToXML(object obj, bool omitXmlDeclaration, bool omitRootAttributes, Encoding textEncoding)
 		{
-			return ConvertToXML(obj, omitXmlDeclaration, omitRootAttributes, Encoding.UTF8, false);
+			return ConvertToXML(obj, omitXmlDeclaration, omitRootAttributes, textEncoding, false);
 		}
 
 
@@ -198,8 +198,7 @@ namespace Obretor.Net.Tools.SDK.Core
                 XmlWriterSettings xmlWriterSettings = new XmlWriterSettings();
                 xmlWriterSettings.IndentChars = "\t";
                 xmlWriterSettings.Indent = true;
-                // The writer always uses UTF-8, whatever textEncoding is.
-                xmlWriterSettings.Encoding = Encoding.UTF8;
+                xmlWriterSettings.Encoding = textEncoding;
                 xmlWriterSettings.OmitXmlDeclaration = omitXmlDeclaration;
 
                 XmlSerializerNamespaces xmlNS = new XmlSerializerNamespaces();
@@ -212,7 +211,7 @@ namespace Obretor.Net.Tools.SDK.Core
                 string result = string.Empty;
 
                 using (MemoryStream memoryStream = new MemoryStream())
-                using (StreamWriter streamWriter = new StreamWriter(memoryStream, Encoding.UTF8))
+                using (StreamWriter streamWriter = new StreamWriter(memoryStream, textEncoding))
                 using (XmlWriter xmlWriter = XmlWriter.Create(streamWriter, xmlWriterSettings))
                 {
                     XmlSerializer xmlSerializer = new XmlSerializer(obj.GetType());
@@ -220,7 +219,7 @@ namespace Obretor.Net.Tools.SDK.Core
                     // Reading while the writers are still open: the XmlWriter and StreamWriter are
                     // not flushed here, so anything still buffered may be missing from the result.
                     memoryStream.Position = 0;
-                    using (StreamReader streamReader = new StreamReader(memoryStream))
+                    using (StreamReader streamReader = new StreamReader(memoryStream, textEncoding))
                     {
                         result = streamReader.ReadToEnd();
                     }
@@ -298,8 +297,11 @@ namespace Obretor.Net.Tools.SDK.Core
 			// property keep their old values.
 			T xmlInstance = GetInstanceFromXML<T>(xml);
 			
+			// A struct is copied into one boxed copy that is then handed back.
+			object boxedObjectToLoad = objectToLoad;
 			if (objectToLoad != null)
-				CopyMembers(xmlInstance, objectToLoad, typeof(T), true, false);
+				CopyMembers(xmlInstance, boxedObjectToLoad, typeof(T), true, false);
+			objectToLoad = (T)boxedObjectToLoad;
 		}
 		#endregion
 

@@ -25,7 +25,7 @@ namespace Obretor.Net.Tools.SDK.Core
 				{
 					// A PID with no running process throws ArgumentException, which is swallowed,
 					// so that PID is simply left out of the result.
-					Process Proc = Process.GetProcessById(PID);
+					using (Process Proc = Process.GetProcessById(PID))
 					if (Proc != null)
 					{
 						Proc.Kill();

@@ -180,11 +180,11 @@ namespace System {
         /// Restituisce l'hashcode di tipo md5 della stringa corrente
         /// </summary>
         public static String GetMD5HashCode(this String v) {
-            MD5CryptoServiceProvider x = new MD5CryptoServiceProvider();
             // ASCII encoding turns every non-ASCII character into '?', so different strings can
             // produce the same hash.
             byte[] bs = System.Text.Encoding.ASCII.GetBytes(v);
-            bs = x.ComputeHash(bs);
+            using (MD5CryptoServiceProvider x = new MD5CryptoServiceProvider())
+                bs = x.ComputeHash(bs);
             String s = "";
             foreach (byte b in bs) {
                 // Each byte becomes two lowercase hex digits, so the result is always 32
@@ -263,12 +263,12 @@ namespace System {
         /// Remove all leading occurrences of a string from the current string.
         /// </summary>
         public static String TrimStart(this String v, String trimString, StringComparison comparisonType) {
-            if (String.IsNullOrEmpty(v)) {
+            // An empty trimString always matches and removes nothing, so there is nothing to trim;
+            // TrimEnd does the same.
+            if (String.IsNullOrEmpty(v) || trimString == String.Empty) {
                 return v;
             }
             String retVal = v;
-            // An empty trimString always matches and removes nothing, so this loop would never
-            // end; TrimEnd behaves the same way.
             while (retVal.StartsWith(trimString, comparisonType)) {
                 retVal = ReplaceStart(retVal, trimString, "", comparisonType);
             }
@@ -279,7 +279,7 @@ namespace System {
         /// Remove all trailing occurrences of a string from the current string.
         /// </summary>
         public static String TrimEnd(this String v, String trimString, StringComparison comparisonType) {
-            if (String.IsNullOrEmpty(v)) {
+            if (String.IsNullOrEmpty(v) || trimString == String.Empty) {
                 return v;
             }
             String retVal = v;
@@ -520,7 +520,8 @@ namespace System {
                     return false;
                 }
             }
-            return true;
+            // Beside the single separator there must be at least one digit, so "." and "-," fail.
+            return cleanSource.Length > (dotFound ? 0 : 1);
         }
 
         /// <summary>

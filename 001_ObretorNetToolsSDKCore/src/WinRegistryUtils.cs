@@ -24,9 +24,11 @@ namespace Obretor.Net.Tools.SDK.Core
 				if (rootKey == null) return defaultValue;
 				// ExecuteKey with ReadSubTree gives read-only access. A missing subkey returns
 				// null and yields the default.
-				RegistryKey regKeyVersione = rootKey.OpenSubKey(subKey, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey);
-				if (regKeyVersione == null) return defaultValue;
-				return regKeyVersione.GetValue(valueName, defaultValue);
+				using (RegistryKey regKeyVersione = rootKey.OpenSubKey(subKey, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey))
+				{
+					if (regKeyVersione == null) return defaultValue;
+					return regKeyVersione.GetValue(valueName, defaultValue);
+				}
 			}
 			catch
 			{

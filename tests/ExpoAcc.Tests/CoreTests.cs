@@ -19,6 +19,7 @@ namespace ExpoAcc.Tests
     [Serializable]
     public class Persona
     {
+        public const string Tipo = "persona";
         public string Nome { get; set; }
         public int Eta;
     }
@@ -87,6 +88,7 @@ namespace ExpoAcc.Tests
             Assert.True(Directory.Exists(Path.Combine(Folder, "nuova")));
             Assert.False(DirectoriesUtils.TryToCreate(""));
             Assert.False(DirectoriesUtils.CheckNameValidity("a\0b"));
+            Assert.False(DirectoriesUtils.CheckNameValidity("a/b"));
 
             string free = DirectoriesUtils.GetNotExistentDirectoryName(Folder, "src", DirectoriesUtils.NotExistentDirectoryNameIdentifiers.ByIndex);
             Assert.False(Directory.Exists(Path.Combine(Folder, free)));
@@ -144,6 +146,8 @@ namespace ExpoAcc.Tests
         {
             Assert.Equal(2.34, MathUtils.TruncateDecimal(2.345, 2));
             Assert.Equal(2.34m, MathUtils.TruncateDecimal(2.349m, 2));
+            Assert.Equal(0, MathUtils.TruncateDecimal(1.5E-05, 2));
+            Assert.Equal(1.1, MathUtils.RoundUp(1.1, 2));
             Assert.Equal(2.35, MathUtils.RoundUp(2.341, 2));
             Assert.Equal(2.35m, MathUtils.RoundUp(2.341m, 2));
         }
@@ -188,6 +192,8 @@ namespace ExpoAcc.Tests
             Assert.False("ABC".IsEqual("abc", false));
             Assert.True("Log Tools".ContainsAny(new[] { "x", "TOOLS" }, true));
             Assert.Equal("dati", @"\\dati\\".Trim(@"\", StringComparison.Ordinal));
+            Assert.Equal("dati", "dati".Trim("", StringComparison.Ordinal));
+            Assert.False("-.".IsNumeric());
             Assert.Equal("a-b-c", "aXbxc".Replace("x", "-", true));
         }
 
@@ -258,6 +264,7 @@ namespace ExpoAcc.Tests
             Assert.Equal(ItalianIbanUtils.BbanValidationReturnCodes.InvalidControlCodeCheck, ItalianIbanUtils.ValidateItalianBBAN("Y0542811101000000123456"));
             Assert.Equal("X", ItalianIbanUtils.CalculateCin("X0542811101000000123456"));
             Assert.Equal("X", ItalianIbanUtils.CalculateCin("05428", "11101", "000000123456"));
+            Assert.Equal("60", ItalianIbanUtils.CalculateIbanCin(" it60x0542811101000000123456 "));
         }
 
         [Fact]
@@ -315,6 +322,20 @@ namespace ExpoAcc.Tests
                 rolling.AppendInfo("riga numero " + i + " scritta senza coda");
             rolling.Dispose();
             Assert.True(Directory.GetFiles(Path.Combine(Folder, "roll")).Length > 1);
+
+            // An empty folder is the current one
+            string current = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Folder);
+            try
+            {
+                using (IGenericLoggingService here = CsvFilesLoggingService.GetNew(new CsvFilesLoggingServiceSettings("", "qui", "", ".csv")))
+                    here.AppendInfo("nella cartella corrente");
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(current);
+            }
+            Assert.Contains("nella cartella corrente", File.ReadAllText(Directory.GetFiles(Folder, "qui*").Single()));
 
             using (IGenericLoggingService none = new GenericNullLoggingService())
                 none.AppendError("niente");

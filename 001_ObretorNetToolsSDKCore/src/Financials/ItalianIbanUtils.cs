@@ -223,6 +223,9 @@ namespace Obretor.Net.Tools.SDK.Core.Financials {
             // On failure, scomposedDetails is left unchanged.
             if (res != IbanValidationReturnCodes.IbanIsValid) return res;
 
+            // Cut from the value as validated: trimmed and in upper case.
+            iban = iban.Trim().ToUpper();
+
             // Italian layout: 2 country, 2 check digits, 1 CIN, 5 ABI, 5 CAB, and 12 account
             // characters.
             string cdnPaese = iban.Substring(0, 2);
@@ -247,6 +250,8 @@ namespace Obretor.Net.Tools.SDK.Core.Financials {
             BbanValidationReturnCodes res = ValidateItalianBBAN(bban);
 
             if (res != BbanValidationReturnCodes.BbanIsValid) return res;
+
+            bban = bban.Trim().ToUpper();
 
             // BBAN layout: 1 CIN, 5 ABI, 5 CAB, and 12 account characters. Country and check
             // digits stay empty, so the IBAN property of the result equals its BBAN.

@@ -106,7 +106,8 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
             }
             catch { }
 
-            logFilesDirectory = new DirectoryInfo(_Settings.LogDirPath);
+            // An empty path means the current folder, where GetFilePath puts the files.
+            logFilesDirectory = new DirectoryInfo(string.IsNullOrEmpty(_Settings.LogDirPath) ? Directory.GetCurrentDirectory() : _Settings.LogDirPath);
 
             //if CleanModality is OnInitialization then clear old logs
             if (_Settings.CleanModality == CleanModalities.OnInitialization)
@@ -262,15 +263,10 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
 
         public virtual void AppendError(string msg, Exception Ex)
         {
-            if (Ex == null)
-            {
-                return;
-            }
-
             string prevMethod = GetPreviousMethodName(System.Reflection.MethodInfo.GetCurrentMethod());
             // Only the exception message is kept here, not the stack trace that the
             // single-argument overload records.
-            string txt = String.Format("[{0}]\r\n{1}\r\n{2}", prevMethod, msg, Ex.Message);
+            string txt = String.Format("[{0}]\r\n{1}\r\n{2}", prevMethod, msg, Ex?.Message);
             this.Append(new LogInfo(LogTypes.ErrorLog, txt));
         }
 
@@ -300,13 +296,8 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
 
         public virtual void AppendFatal(string msg, Exception Ex)
         {
-            if (Ex == null)
-            {
-                return;
-            }
-
             string prevMethod = GetPreviousMethodName(System.Reflection.MethodInfo.GetCurrentMethod());
-            string txt = String.Format("[{0}]\r\n{1}\r\n{2}", prevMethod, msg, Ex.Message);
+            string txt = String.Format("[{0}]\r\n{1}\r\n{2}", prevMethod, msg, Ex?.Message);
             this.Append(new LogInfo(LogTypes.FatalError, txt));
         }
 
@@ -426,12 +417,15 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
             // A flush that is already running, or an empty queue, makes a second call return at
             // once, so calls that overlap do not run twice. Without the queue, entries are already
             // written and only the archiving below is left to do.
-            if (flushInProgress || (logsCache.Count == 0 && !_Settings.DoNotUseQueue))
+            lock (logsCache)
             {
-                return;
-            }
+                if (flushInProgress || (logsCache.Count == 0 && !_Settings.DoNotUseQueue))
+                {
+                    return;
+                }
 
-            flushInProgress = true;
+                flushInProgress = true;
+            }
 
             try
             {
@@ -554,7 +548,7 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
             bool success;
             try
             {
-                DirectoryInfo dInfo = new DirectoryInfo(_Settings.LogDirPath);
+                DirectoryInfo dInfo = new DirectoryInfo(string.IsNullOrEmpty(_Settings.LogDirPath) ? Directory.GetCurrentDirectory() : _Settings.LogDirPath);
                 if (!dInfo.Exists)
                 {
                     return true;
@@ -905,7 +899,7 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
 
         /// <summary>
         /// Raised on a thread-pool thread, so this flush can run at the same time as Append on
-        /// other threads. The flushInProgress flag only roughly guards against that.
+        /// other threads. Flush checks and sets flushInProgress under the queue's lock.
         /// </summary>
         void FlushTimer_Elapsed(object source, ElapsedEventArgs e)
         {

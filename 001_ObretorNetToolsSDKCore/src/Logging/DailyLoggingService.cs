@@ -154,13 +154,11 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
 
         public virtual void AppendError(string msg, Exception ex)
         {
-            if (ex == null) return;
-
             string methodName = GetPreviousMethodName(MethodInfo.GetCurrentMethod());
 
             StringBuilder message = new StringBuilder();
-            message.AppendFormat("[{0}]\n{1}\n{2}", methodName, msg, ex.Message).AppendLine();
-            message.AppendLine(ex.ToString());
+            message.AppendFormat("[{0}]\n{1}\n{2}", methodName, msg, ex?.Message).AppendLine();
+            message.AppendLine(ex?.ToString());
 
             Append(LogTypes.ErrorLog, message.ToString());
         }

@@ -909,7 +909,8 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
 			{
 				// The user name comes from the Windows identity of the process at the moment the
 				// line is written.
-				tabSeparetedLogLine.AppendFormat("{0}\t", WindowsIdentity.GetCurrent().Name);
+				using (WindowsIdentity identity = WindowsIdentity.GetCurrent())
+					tabSeparetedLogLine.AppendFormat("{0}\t", identity.Name);
 			}
 
 			string message = log.Message;
@@ -1118,7 +1119,8 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
 
 			if (this._Settings.LogConfiguration.WriteUserName)
 			{
-				csvLogLine.AppendFormat("{0};", WindowsIdentity.GetCurrent().Name);
+				using (WindowsIdentity identity = WindowsIdentity.GetCurrent())
+					csvLogLine.AppendFormat("{0};", identity.Name);
 			}
 
 			string message = log.Message;

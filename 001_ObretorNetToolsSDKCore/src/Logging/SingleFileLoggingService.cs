@@ -282,13 +282,11 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
 
         public virtual void AppendError(string msg, Exception ex)
         {
-            if (ex == null) return;
-
             string methodName = GetPreviousMethodName(MethodInfo.GetCurrentMethod());
 
             StringBuilder message = new StringBuilder();
-            message.AppendFormat("[{0}]\r\n{1}\r\n{2}", methodName, msg, ex.Message).AppendLine();
-            message.AppendLine(ex.ToString());
+            message.AppendFormat("[{0}]\r\n{1}\r\n{2}", methodName, msg, ex?.Message).AppendLine();
+            message.AppendLine(ex?.ToString());
 
             Append(new LogInfo(LogTypes.ErrorLog, message.ToString()));
         }
@@ -539,22 +537,26 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
         }
 
         /// <summary>
-        /// Returns without writing if another flush is already running or the queue is empty.
-        /// Without FlushAll, at most MaxDequeuedLogPerFlush entries are written per call, and the
-        /// rest stay queued for the next timer tick.
+        /// Returns without writing if another flush is already running, the queue is empty or
+        /// already released by Dispose. Without FlushAll, at most MaxDequeuedLogPerFlush entries
+        /// are written per call, and the rest stay queued for the next timer tick.
         /// </summary>
         public void Flush(bool FlushAll)
         {
-            if (flushInProgress || pendingLogs.Count == 0)
+            if (flushInProgress || pendingLogs == null || pendingLogs.Count == 0)
                 return;
 
             flushInProgress = true;
 
             try
             {
-                for (int i = 0; pendingLogs.Count > 0 && (FlushAll || i < this.MaxDequeuedLogPerFlush); i++)
+                // The same lock as Append, so entries are not enqueued while they are taken out.
+                lock (this.pendingLogs)
                 {
-                    AppendLogOnFile(pendingLogs.Dequeue());
+                    for (int i = 0; pendingLogs.Count > 0 && (FlushAll || i < this.MaxDequeuedLogPerFlush); i++)
+                    {
+                        AppendLogOnFile(pendingLogs.Dequeue());
+                    }
                 }
             }
             finally
