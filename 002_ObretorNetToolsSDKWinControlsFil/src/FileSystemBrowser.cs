@@ -464,7 +464,9 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
 
                 // Image lists are rebuilt on every load so icons keyed by file name never carry
                 // over from a previous folder. Each list starts with the "<FOLDER>" key that every
-                // folder item refers to.
+                // folder item refers to. The previous lists are released first.
+                CurrentDirSmallImages?.Dispose();
+                CurrentDirLargeImages?.Dispose();
                 CurrentDirSmallImages = new ImageList();
                 CurrentDirSmallImages.ImageSize = new Size(16, 16);
                 CurrentDirSmallImages.ColorDepth = ColorDepth.Depth32Bit;
@@ -484,9 +486,9 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
                         item.Tag = d;
                     }
                 }
-                // Filter is passed to GetFiles as a search pattern and applies only to files.
-                // Folders are always listed apart from hidden ones.
-                foreach (FileInfo f in CurrentDir.GetFiles(Filter))
+                // Filter is passed to GetFiles as a search pattern and applies only to files; an
+                // empty one lists every file. Folders are always listed apart from hidden ones.
+                foreach (FileInfo f in CurrentDir.GetFiles(Filter.IsEmpty() ? "*" : Filter))
                 {
                     if ((f.Attributes & FileAttributes.Hidden) != FileAttributes.Hidden)
                     {
@@ -505,12 +507,12 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
                     // History records the path with its trailing backslash while the current path
                     // keeps it only for roots, so "C:\Temp" is stored as "C:\Temp\" and "C:\"
                     // stays "C:\". The comparison ignores case, so reloading the same folder, even
-                    // typed in another case, adds no new entry and leaves the index where it is.
+                    // typed in another case, adds no new entry; the index moves to the last entry.
                     if (PathsHistory.Count == 0 || PathsHistory.Count > 0 && string.Compare(PathsHistory[PathsHistory.Count - 1], Path, true) != 0)
                     {
                         PathsHistory.Add(Path);
-                        CurrentPathsHistoryIndex = PathsHistory.Count - 1;
                     }
+                    CurrentPathsHistoryIndex = PathsHistory.Count - 1;
                     CurrentPathChanged.Invoke(this, new FSBrowserStatusChangedEventArgs(GetStatus()));
                 }
                 return true;

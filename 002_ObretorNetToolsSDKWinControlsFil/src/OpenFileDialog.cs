@@ -275,11 +275,15 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
 
         protected override void Dispose(bool disposing)
         {
-            // The container is disposed only on explicit disposal. The lazily created form is not
-            // placed in it.
+            // The container and the lazily created form, which is not placed in it, are disposed
+            // only on explicit disposal.
             if (disposing && this.components != null)
             {
                 this.components.Dispose();
+            }
+            if (disposing && _dialog != null)
+            {
+                _dialog.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -136,7 +136,8 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
         private void InitializeFiltersList(global::System.String value)
         {
             global::System.String FilterModified = value.Trim().Trim(new Char[] { '|' });
-            global::System.String[] FilterValues = FilterModified.Split(new Char[] { '|' });
+            // An empty filter, the default, clears the list.
+            global::System.String[] FilterValues = FilterModified == String.Empty ? new String[0] : FilterModified.Split(new Char[] { '|' });
             if (FilterValues.Length % 2 != 0)
             {
                 throw new ArgumentException("La stringa di filtro fornita non è valida.");
@@ -185,7 +186,7 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
                 if (Paths.Length == 1)
                 {
                     String FileName = Paths[0];
-                    if (FileName.IndexOf("\\") >= 0)
+                    if (System.IO.Path.IsPathRooted(FileName))
                     {
                         FolderPath = FileName;
                     }
@@ -211,7 +212,7 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
                         ShowErrorMessage(Message, InternalMessage, new Exception(InternalMessage), MessageBoxIcon.Asterisk);
                         return;
                     }
-                    if (Path.IndexOf("\\") >= 0)
+                    if (System.IO.Path.IsPathRooted(Path))
                     {
                         FinalPaths.Add(Path);
                     }

@@ -130,6 +130,10 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
             {
                 components.Dispose();
             }
+            if (disposing && (_dialog != null))
+            {
+                _dialog.Dispose();
+            }
             base.Dispose(disposing);
         }
 

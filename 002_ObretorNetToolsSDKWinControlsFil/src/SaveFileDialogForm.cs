@@ -39,7 +39,7 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
                 return;
             }
 
-            Boolean IsRooted = Path.IsPathRooted(TypedName) || TypedName.IndexOf("\\") >= 0;
+            Boolean IsRooted = Path.IsPathRooted(TypedName);
             String FilePath = IsRooted ? TypedName : Obretor.Net.Tools.SDK.Core.PathsUtils.CombineWinPath(FSBrowser.CurrentPath, TypedName);
             if (Directory.Exists(FilePath))
             {

@@ -45,6 +45,12 @@ namespace ExpoAcc.Tests
                 Assert.Equal(sub, browser.CurrentPath);
                 browser.GotoParentPath();
                 Assert.Equal(Folder, browser.CurrentPath);
+
+                // Back one step, then the folder of the last history entry: the history follows
+                browser.GotoPreviousPath();
+                Assert.True(browser.LoadPath(Folder));
+                browser.GotoPreviousPath();
+                Assert.Equal(sub, browser.CurrentPath);
             });
         }
 
@@ -87,12 +93,18 @@ namespace ExpoAcc.Tests
             File.WriteAllText(Path.Combine(Folder, "c.txt"), "c");
             Ui.Run(() =>
             {
-                OpenFileDialog dialog = new OpenFileDialog() { InitialDirectory = Folder, Filter = "Testo|*.txt" };
+                // The empty filter, the default, lists every file
+                OpenFileDialog dialog = new OpenFileDialog() { InitialDirectory = Folder, Filter = "" };
                 int errors = 0;
                 dialog.ErrorRaising += (sender, args) => { errors++; args.CancelMessage = true; };
 
-                DialogResult result = Ui.Answer(dialog.ShowDialog, form => Type(form, "manca.txt"), form => Type(form, "c.txt"));
+                string[] listed = null;
 
+                DialogResult result = Ui.Answer(dialog.ShowDialog,
+                    form => { listed = Ui.Find<ListView>(form, "MainListView").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray(); return Type(form, "manca.txt"); },
+                    form => Type(form, "c.txt"));
+
+                Assert.Equal(new[] { "c.txt" }, listed);
                 Assert.Equal(1, errors);
                 Assert.Equal(DialogResult.OK, result);
                 Assert.Equal(Path.Combine(Folder, "c.txt"), dialog.FileName.Replace('\\', '/'));
