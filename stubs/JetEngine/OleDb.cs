@@ -30,7 +30,7 @@ namespace System.Data.OleDb
         }
     }
 
-    public class OleDbCommand
+    public class OleDbCommand : System.ComponentModel.Component
     {
         private readonly string _CommandText;
 

@@ -81,7 +81,8 @@ namespace ExpoAcc.Tests
         {
             using (Installation app = new Installation())
             {
-                string input = app.Acc("dec.acc", "UNO|OTTO|NOVE|INTERO|DATA|BREVE|TESTO|", "1|8|9|0|D|D|AAA|Z", "2,25|1,123456789|3,5|7|31/12/2023|05/06/24|ABCDE");
+                // A control line after the data is no row
+                string input = app.Acc("dec.acc", "UNO|OTTO|NOVE|INTERO|DATA|BREVE|TESTO|", "1|8|9|0|D|D|AAA|Z", "2,25|1,123456789|3,5|7|31/12/2023|05/06/24|ABCDE", "@OBRETOR=FINE");
 
                 app.Run("NO BIL " + input);
 
@@ -136,6 +137,20 @@ namespace ExpoAcc.Tests
 
                 Assert.False(File.Exists(Path.Combine(app.AppDir, "testata.mdb")));
                 Assert.Contains("Il tipo della colonna '1' non è valido", app.Log);
+            }
+        }
+
+        [Fact]
+        public void ExportFailsWhenTheDatabaseCannotBeWrittenBesideTheProgram()
+        {
+            using (Installation app = new Installation())
+            {
+                // A folder stands where the database goes
+                Directory.CreateDirectory(Path.Combine(app.AppDir, "big.mdb"));
+
+                app.Run("NO BIG " + app.Sample("big.acc"));
+
+                Assert.Contains("ExportWorker_RunWorkerCompleted", app.Log);
             }
         }
 

@@ -61,9 +61,9 @@ namespace ExpoAcc
 
             Assembly onwer = Assembly.GetExecutingAssembly();
 
-            // Keeps only the simple name before the first comma; a name with no comma makes
-            // IndexOf return -1 and Substring throws.
-            string par = fullAssemblyName.Substring(0, fullAssemblyName.IndexOf(","));
+            // Keeps only the simple name before the first comma; a name with no comma is already
+            // the simple name.
+            string par = fullAssemblyName.Split(',')[0];
 
             // The resource must be named namespace, simple name, ".dll", e.g. "ExpoAcc.Foo.dll"
             // for "Foo, Version=...".
@@ -85,8 +85,8 @@ namespace ExpoAcc
                 try
                 {
                     assembly = Assembly.Load(assemblyData);
-                    // Add the assembly/dll into dictionary
-                    dic.Add(assembly.FullName, assembly);
+                    // Add the assembly/dll into dictionary, under the name it was asked for
+                    dic.Add(fullAssemblyName, assembly);
                     return true;
                 }
                 catch (Exception ex)
@@ -109,8 +109,7 @@ namespace ExpoAcc
         {
             if (Load(fullAssemblyName))
             {
-                // The lookup uses the requested name, while the cache is keyed by the loaded
-                // assembly's own full name; the two must match exactly or this throws.
+                // The cache is keyed by the requested name, as Load stores it.
                 return dic[fullAssemblyName];
             }
             else

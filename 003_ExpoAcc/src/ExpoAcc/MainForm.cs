@@ -578,7 +578,7 @@ namespace ExpoAcc
                     Interaction.Shell("zipaves.exe 2 " + nomeFile + ".tmp " + pathFile + Path.GetFileNameWithoutExtension(nomeFile) + ".zip", AppWinStyle.Hide, false, -1);
                     string zipFile = pathFile + Path.GetFileNameWithoutExtension(nomeFile) + ".zip";
                     // Polls once a second for at most 60 seconds. If the zip never appears, the
-                    // loop still falls through and reports the zip path anyway.
+                    // export fails below.
                     while (FileSystem.Dir(zipFile, FileAttribute.Normal) == "" & i < 60)
                     {
                         Application.DoEvents();
@@ -588,6 +588,10 @@ namespace ExpoAcc
 
                     System.Threading.Thread.Sleep(1111);
                     Application.DoEvents();
+                    if (FileSystem.Dir(zipFile, FileAttribute.Normal) == "")
+                    {
+                        throw new FileNotFoundException("Impossibile creare il file compresso per il terminale", zipFile);
+                    }
                     // The clipboard payload is only a reference to the zip. The zip path is also
                     // returned so the file can be deleted once receipt is confirmed.
                     GeneratedTerminalData = "@FILE=" + zipFile;
@@ -772,7 +776,7 @@ namespace ExpoAcc
         /// <summary>
         /// Moves the built database from the Obretor temp folder to its destination (compacted
         /// unless MDB_NoCompressione is set), then removes the temp copy. Any failure is logged and
-        /// swallowed.
+        /// rethrown.
         /// </summary>
         private void DeleteTempDbAnCompact(string TipoEsportazione, string FilePathWhereSave, ref string NomeDB)
         {
@@ -841,6 +845,8 @@ namespace ExpoAcc
             catch (Exception error)
             {
                 MyApp.Logs.AppendError(error);
+                // Without the database at its destination the export has failed.
+                throw;
             }
         }
 
@@ -1327,8 +1333,9 @@ namespace ExpoAcc
             }
             catch (Exception exw)
             {
-                // Errors while finishing are logged only.
+                // Errors while finishing are logged, and the form still closes.
                 MyApp.Logs.AppendError(exw);
+                Close();
             }
         }
 

@@ -404,6 +404,10 @@ namespace ExpoAcc
 					}
 					System.Threading.Thread.Sleep(1111);
 					Application.DoEvents();
+					if (Operators.CompareString(FileSystem.Dir(pathDestLocale, FileAttribute.Normal), "", false) == 0)
+					{
+						throw new System.IO.FileNotFoundException("Impossibile creare il file compresso per il terminale", pathDestLocale);
+					}
 					GeneratedTerminalData = "@FILE=" + pathDestUrl;
 					GeneratedTerminalFileName = pathDestLocale;
 				}
@@ -656,6 +660,8 @@ namespace ExpoAcc
 				var aex = ex;
 				MyApp.Logs.AppendError(aex);
 				ProjectData.ClearProjectError();
+				//Senza database a destinazione l'esportazione non è riuscita
+				throw;
 			}
 		}
 
@@ -1152,6 +1158,7 @@ namespace ExpoAcc
 				var aex = ex;
 				MyApp.Logs.AppendError(aex);
 				ProjectData.ClearProjectError();
+				Close();
 			}
 		}
 		#endregion

@@ -222,7 +222,7 @@ namespace ExpoAcc.AccessExport
                     exitDoWhile = true;
                 }
             }
-            return (string.IsNullOrEmpty(currentLine) ? null : currentLine.Split(new char[]{'\t'}));
+            return (!exitDoWhile || string.IsNullOrEmpty(currentLine) ? null : currentLine.Split(new char[]{'\t'}));
         }
 
         /// <summary>

@@ -155,8 +155,7 @@ namespace ExpoAcc.AccessExport
             {
                 //qui e' necessario reinizializzare l'esportatore
                 //perche' il file mdb ed il txt potrebbero essere cambiati
-                if (!this._Initialized)
-                    this.initialize();
+                this.initialize();
 
                 using (AccFileReader AccReader = AccFileReader.GetNew(this._InputFilePath, true))
                 {
@@ -293,7 +292,7 @@ namespace ExpoAcc.AccessExport
                 else
                 {
                     //In caso contrario lo apro (se protetto una password andra' aggiunta)
-                    dataBase = oJet.OpenDatabase(this._OutputMdbFilePath, Type.Missing, Type.Missing, Type.Missing);
+                    dataBase = oJet.OpenDatabase(this._TempMdbFilePath, Type.Missing, Type.Missing, Type.Missing);
 
                     //Verifico se devo effettare dei drop
                     if (tablesToDrop != null && tablesToDrop.Length > 0)
@@ -616,9 +615,8 @@ namespace ExpoAcc.AccessExport
                                 knex.Connection = Cnn;
 
                                 //Eseguo la Query sul database
-                                knex = new System.Data.OleDb.OleDbCommand(sb.ToString(), Cnn);
-
-                                knex.ExecuteNonQuery();
+                                using (knex = new System.Data.OleDb.OleDbCommand(sb.ToString(), Cnn))
+                                    knex.ExecuteNonQuery();
                             }
                             catch (Exception ex)
                             {
