@@ -19,7 +19,7 @@ namespace Obretor.Net.Tools.SDK.Core
 		{
 			// The invariant culture always writes the separator as a dot, so the scan below never
 			// depends on the thread culture; the fixed-point pattern keeps small values out of
-			// exponent form, so 1.5E-05 is cut as 0.0000150.
+			// exponent form, so 1.5E-05 is scanned as 0.000015.
 			string _sValue = value.ToString("0." + new string('#', 340), CultureInfo.InvariantCulture);
 			StringBuilder sbValue = new StringBuilder();
 			char decimalSeparator = CultureInfo.InvariantCulture.NumberFormat.NumberDecimalSeparator.ToCharArray()[0];
