@@ -65,11 +65,11 @@ namespace Obretor.Net.Tools.SDK.Core
 
                     // When no credentials are passed, the request falls back to the current user's
                     // default credentials.
-                    httpRequest.Credentials = (credentials != null ? credentials : null);
+                    httpRequest.Credentials = credentials;
 
                     //Comprobar si estamos obteniendo credenciales en modo por defecto
                     if (httpRequest.Credentials == null)
-                        httpRequest.UseDefaultCredentials = (credentials != null ? false : true);
+                        httpRequest.UseDefaultCredentials = credentials == null;
 
                     //Configurar proxy
                     httpRequest.Proxy = proxy;

@@ -58,13 +58,12 @@ namespace Obretor.Net.Tools.SDK.Core
             if (destinationObj == null)
                 throw new ArgumentNullException("Destination cannot be null.");
 
-            // Despite the name, the helper only copies one level; nested objects are assigned by
-            // reference.
-            copyMembersRecoursively(sourceObj, destinationObj, matchType, copyProperties, copyFields);
+            // Only one level is copied; nested objects are assigned by reference.
+            copyMemberValues(sourceObj, destinationObj, matchType, copyProperties, copyFields);
         }
 
 
-        private static void copyMembersRecoursively(object sourceObj, object destinationObj, Type matchType, bool copyProperties, bool copyFields)
+        private static void copyMemberValues(object sourceObj, object destinationObj, Type matchType, bool copyProperties, bool copyFields)
         {
 			Type srcType = sourceObj.GetType();
 			Type destType = destinationObj.GetType();

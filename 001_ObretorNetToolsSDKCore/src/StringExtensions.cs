@@ -19,10 +19,7 @@ namespace System {
                         || (values.Length == 0)))) {
                 return false;
             }
-            System.String[] tempVar = values;
-            int tempVar2 = 0;
-            for (; (tempVar2 < tempVar.Length); tempVar2 = (tempVar2 + 1)) {
-                System.String value = tempVar[tempVar2];
+            foreach (System.String value in values) {
                 // String.Compare with a bool uses the current culture, so the outcome may differ
                 // between machines with different regional settings.
                 if ((String.Compare(v, value, IgnoreCase) == 0)) {
@@ -100,27 +97,27 @@ namespace System {
                 myComparerOptions = CompareOptions.Ordinal;
             }
             do {
-                int tempMagicNumber = 0;
-                // tempMagicNumber is reset to 0 on every pass, so this branch is taken only when v
+                int replacedCount = 0;
+                // replacedCount is reset to 0 on every pass, so this branch is taken only when v
                 // is empty, and then the empty remainder is appended.
-                if ((tempMagicNumber == resultStringLength)) {
+                if ((replacedCount == resultStringLength)) {
                     resultStringBuilder.Append(v.Substring(cursorPosition));
                     break;
                 }
                 // Matching starts at cursorPosition, so replaced text is never searched again:
                 // "aaa" with "a" replaced by "ab" gives "ababab".
-                int tempMagicNumber2 = myComparer.IndexOf(v, oldValue, cursorPosition, myComparerOptions);
-                if ((tempMagicNumber2 < 0)) {
+                int matchPosition = myComparer.IndexOf(v, oldValue, cursorPosition, myComparerOptions);
+                if ((matchPosition < 0)) {
                     resultStringBuilder.Append(v.Substring(cursorPosition));
                     break;
                 }
                 // Copies the unmatched text that lies between the cursor and the match.
-                resultStringBuilder.Append(v.Substring(cursorPosition, (tempMagicNumber2 - cursorPosition)));
+                resultStringBuilder.Append(v.Substring(cursorPosition, (matchPosition - cursorPosition)));
                 resultStringBuilder.Append(newValue);
-                tempMagicNumber = (tempMagicNumber + 1);
+                replacedCount = (replacedCount + 1);
                 // The cursor moves by oldValue.Length, so matches never overlap: "aaaa" with "aa"
                 // replaced by "b" gives "bb".
-                cursorPosition = (tempMagicNumber2 + oldValueLength);
+                cursorPosition = (matchPosition + oldValueLength);
             }
             while ((cursorPosition < searchStringLength));
             return resultStringBuilder.ToString();
@@ -163,10 +160,7 @@ namespace System {
             // The replacements run in array order, each one on the previous result, so a later
             // oldValue can match text that an earlier newValue inserted.
             String retVal = v;
-            String[] tempVar = oldValues;
-            int tempVar2 = 0;
-            for (; (tempVar2 < tempVar.Length); tempVar2 = (tempVar2 + 1)) {
-                String item = tempVar[tempVar2];
+            foreach (String item in oldValues) {
                 // Empty entries are skipped because Replace cannot advance on an empty oldValue.
                 if (((item != null) 
                             && (item.Length != 0))) {
@@ -200,7 +194,7 @@ namespace System {
         public static byte[] ConvertToBytes(this String v) {
             // The default encoding is UTF-8 without a byte order mark.
             System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
-            return ConvertToBytes(v, ((System.Text.Encoding)(encoding)));
+            return ConvertToBytes(v, encoding);
         }
 
         /// <summary>
@@ -239,7 +233,7 @@ namespace System {
             }
             // count is the number of pieces rounded up: 10 characters split by 4 gives 2.5,
             // rounded to 3.
-            double count = ((double)v.Length / (double)charsCount);
+            double count = ((double)v.Length / charsCount);
             if ((count > Math.Truncate(count))) {
                 count = (Math.Truncate(count) + 1);
             }
@@ -295,18 +289,17 @@ namespace System {
             }
             // Leading occurrences are removed first and trailing ones second. Each call returns
             // the string unchanged when it is null or empty.
-            String retVal = StringExtensions.TrimEnd(StringExtensions.TrimStart(v, trimString, comparisonType), trimString, comparisonType);
-            return retVal;
+            return StringExtensions.TrimEnd(StringExtensions.TrimStart(v, trimString, comparisonType), trimString, comparisonType);
         }
         
         public static bool IsEqual(this String v, String value, bool ignoreCase) {
             // Uses the current culture and not ordinal comparison, so the result depends on the
             // thread's culture.
-            System.StringComparison tempVar = StringComparison.CurrentCulture;
+            System.StringComparison comparisonType = StringComparison.CurrentCulture;
             if (ignoreCase) {
-                tempVar = StringComparison.CurrentCultureIgnoreCase;
+                comparisonType = StringComparison.CurrentCultureIgnoreCase;
             }
-            return StringExtensions.IsEqual(v, value, ((StringComparison)(tempVar)));
+            return StringExtensions.IsEqual(v, value, comparisonType);
         }
 
         /// <summary>
@@ -350,13 +343,9 @@ namespace System {
                 return false;
             }
             bool retVal = false;
-            String[] tempVar = values;
-            int tempVar2 = 0;
-            for (; (tempVar2 < tempVar.Length); tempVar2 = (tempVar2 + 1)) {
-                System.String item = tempVar[tempVar2];
+            foreach (System.String item in values) {
                 // Null or empty items never match, because Contains rejects an empty value.
-                bool tempVar3 = StringExtensions.Contains(v, item, ((StringComparison)((ignoreCase ? StringComparison.CurrentCultureIgnoreCase : StringComparison.CurrentCulture))));
-                retVal = tempVar3;
+                retVal = StringExtensions.Contains(v, item, (ignoreCase ? StringComparison.CurrentCultureIgnoreCase : StringComparison.CurrentCulture));
                 if (retVal) {
                     break;
                 }
@@ -370,12 +359,8 @@ namespace System {
                 return false;
             }
             bool retVal = false;
-            String[] tempVar = values;
-            int tempVar2 = 0;
-            for (; (tempVar2 < tempVar.Length); tempVar2 = (tempVar2 + 1)) {
-                System.String item = tempVar[tempVar2];
-                bool tempVar3 = StringExtensions.Contains(v, item, comparisonType);
-                retVal = tempVar3;
+            foreach (System.String item in values) {
+                retVal = StringExtensions.Contains(v, item, comparisonType);
                 if (retVal) {
                     break;
                 }
@@ -384,11 +369,11 @@ namespace System {
         }
 
         public static bool Contains(this String v, String value, bool ignoreCase) {
-            System.StringComparison tempVar = StringComparison.CurrentCulture;
+            System.StringComparison comparisonType = StringComparison.CurrentCulture;
             if (ignoreCase) {
-                tempVar = StringComparison.CurrentCultureIgnoreCase;
+                comparisonType = StringComparison.CurrentCultureIgnoreCase;
             }
-            return StringExtensions.Contains(v, value, ((StringComparison)(tempVar)));
+            return StringExtensions.Contains(v, value, comparisonType);
         }
 
         public static bool Contains(this String v, String value, StringComparison comparisonType) {

@@ -24,10 +24,10 @@ namespace Obretor.Net.Tools.SDK.Core
 				if (rootKey == null) return defaultValue;
 				// ExecuteKey with ReadSubTree gives read-only access. A missing subkey returns
 				// null and yields the default.
-				using (RegistryKey regKeyVersione = rootKey.OpenSubKey(subKey, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey))
+				using (RegistryKey regKey = rootKey.OpenSubKey(subKey, RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ExecuteKey))
 				{
-					if (regKeyVersione == null) return defaultValue;
-					return regKeyVersione.GetValue(valueName, defaultValue);
+					if (regKey == null) return defaultValue;
+					return regKey.GetValue(valueName, defaultValue);
 				}
 			}
 			catch

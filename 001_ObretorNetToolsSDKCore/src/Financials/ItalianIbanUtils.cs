@@ -71,21 +71,21 @@ namespace Obretor.Net.Tools.SDK.Core.Financials {
             string[] countryList = { "IT", "SM" };
 
             //  Valore dell'IBAN normalizzato MAIUSCOLO
-            string ibanValueOLD = value.Trim().ToUpper();
+            string ibanValue = value.Trim().ToUpper();
             // A null value throws at Trim before any code is returned. A blank one reports
             // InvalidLength.
-            if (ibanValueOLD == String.Empty) {
+            if (ibanValue == String.Empty) {
                 return IbanValidationReturnCodes.InvalidLength;
             }
 
             // Length is measured after trimming, and inner spaces are kept. A grouped form such as
             // "IT60 X054 ..." fails here.
-            if (ibanValueOLD.Length != L_IBAN) {
+            if (ibanValue.Length != L_IBAN) {
                 return IbanValidationReturnCodes.InvalidLength;
             }
 
             // Getting country code
-            string countryCode = (ibanValueOLD.Substring(0, 2));
+            string countryCode = ibanValue.Substring(0, L_COUNTRY_CODE);
 
             // Both country characters must be letters before the list lookup.
             foreach (var item in countryCode.ToCharArray()) {
@@ -116,20 +116,20 @@ namespace Obretor.Net.Tools.SDK.Core.Financials {
 
                 // Rotated and converted to a digit string. Invalid characters throw and end as
                 // UnknownError.
-                string iban = GetIbanControlCode(ibanValueOLD);
+                string iban = GetIbanControlCode(ibanValue);
 
                 // The number is too long for an int, so it is reduced in chunks. Each step
                 // replaces the first six digits with their remainder. For "123456789", 123456 % 97
                 // = 72 gives "72789", and 72789 % 97 = 39.
                 while (iban.Length > 6) {
-                    int tt = int.Parse(iban.Substring(0, 6)) % 97;
-                    iban = tt.ToString() + iban.Substring(6);
+                    int chunkRemainder = int.Parse(iban.Substring(0, 6)) % 97;
+                    iban = chunkRemainder.ToString() + iban.Substring(6);
                 }
 
-                int tempValue = int.Parse(iban) % 97;
+                int remainder = int.Parse(iban) % 97;
 
                 // Per the standard mod-97 check, a correct IBAN leaves remainder 1.
-                if (tempValue != 1) {
+                if (remainder != 1) {
                     return IbanValidationReturnCodes.InvalidControlCodeCheck;
                 }
 
@@ -143,11 +143,11 @@ namespace Obretor.Net.Tools.SDK.Core.Financials {
         /// <summary>
         /// Validate an Italian BBAN
         /// </summary>
-        /// <param name="iban">BBAN value</param>
-        public static BbanValidationReturnCodes ValidateItalianBBAN(string iban) {
+        /// <param name="bban">BBAN value</param>
+        public static BbanValidationReturnCodes ValidateItalianBBAN(string bban) {
             string controlCode = null;
 
-            return ValidateItalianBBAN(iban, ref controlCode);
+            return ValidateItalianBBAN(bban, ref controlCode);
         }
 
         /// <summary>
@@ -157,23 +157,23 @@ namespace Obretor.Net.Tools.SDK.Core.Financials {
         /// <param name="controlCode">Check code</param>
         public static BbanValidationReturnCodes ValidateItalianBBAN(string value, ref string controlCode) {
 
-            // Gets the IBAN normalized value MAIUSCOLO
-            string ibanValueOLD = value.Trim().ToUpper();
-            if (ibanValueOLD == String.Empty) {
+            // Gets the BBAN normalized value MAIUSCOLO
+            string bbanValue = value.Trim().ToUpper();
+            if (bbanValue == String.Empty) {
                 return BbanValidationReturnCodes.InvalidLength;
             }
 
             // Only the trimmed length is checked, with no country test.
-            if (ibanValueOLD.Length != L_BBAN) {
+            if (bbanValue.Length != L_BBAN) {
                 return BbanValidationReturnCodes.InvalidLength;
             }
 
             try {
 
                 // The CIN (first character) must equal the one computed from ABI, CAB and account.
-                string cin = CalculateCin(ibanValueOLD.Substring(L_CIN, L_ABI), ibanValueOLD.Substring(L_CIN + L_ABI, L_CAB), ibanValueOLD.Substring(L_CIN + L_ABI + L_CAB));
+                string cin = CalculateCin(bbanValue.Substring(L_CIN, L_ABI), bbanValue.Substring(L_CIN + L_ABI, L_CAB), bbanValue.Substring(L_CIN + L_ABI + L_CAB));
 
-                if (ibanValueOLD.Substring(0, L_CIN) != cin) {
+                if (bbanValue.Substring(0, L_CIN) != cin) {
                     return BbanValidationReturnCodes.InvalidControlCodeCheck;
                 }
 
@@ -296,7 +296,7 @@ namespace Obretor.Net.Tools.SDK.Core.Financials {
             provCIN = provCIN.Substring(4) + provCIN.Substring(0, 4);
             string valoreCIN = alfaToNumber(provCIN);
             // Long division on the digit string, because it does not fit an int.
-            string[] risultato = integerDivision(valoreCIN, "" + 97);
+            string[] risultato = integerDivision(valoreCIN, "97");
             int resto = int.Parse(risultato[1]);
             // A remainder of 0..96 gives 98..2, e.g. remainder 96 gives "02".
             resto = 98 - resto;
@@ -361,7 +361,7 @@ namespace Obretor.Net.Tools.SDK.Core.Financials {
             accountNumber = normalizzaContoCorrente(accountNumber);
 
             if (accountNumber.Length != L_CONTO)
-                accountNumber = accountNumber.PadRight(12);
+                accountNumber = accountNumber.PadRight(L_CONTO);
 
             string cinValue = abi + cab + accountNumber;
             int sum = 0;

@@ -240,8 +240,8 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
         //ERROR
         public virtual void AppendError(string msg)
         {
-            string x = String.Format("[{0}]\r\n{1}", GetPreviousMethodName(System.Reflection.MethodInfo.GetCurrentMethod()), msg);
-            this.Append(new LogInfo(LogTypes.ErrorLog, x));
+            string txt = String.Format("[{0}]\r\n{1}", GetPreviousMethodName(System.Reflection.MethodInfo.GetCurrentMethod()), msg);
+            this.Append(new LogInfo(LogTypes.ErrorLog, txt));
         }
 
         public virtual void AppendFormatError(string msg, params string[] paramsList)
@@ -273,8 +273,8 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
         //FATAL ERROR
         public virtual void AppendFatal(string msg)
         {
-            string x = String.Format("[{0}]\r\n{1}", GetPreviousMethodName(System.Reflection.MethodInfo.GetCurrentMethod()), msg);
-            this.Append(new LogInfo(LogTypes.FatalError, x));
+            string txt = String.Format("[{0}]\r\n{1}", GetPreviousMethodName(System.Reflection.MethodInfo.GetCurrentMethod()), msg);
+            this.Append(new LogInfo(LogTypes.FatalError, txt));
         }
 
         public virtual void AppendFormatFatal(string msg, params string[] paramsList)

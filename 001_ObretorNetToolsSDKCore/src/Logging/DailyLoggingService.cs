@@ -81,7 +81,7 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
         {
             get
             {
-                return @String.Format(@"{0}{1}{2}{3}", this._FilePrefix, System.DateTime.Now.ToString("yyyyMMdd"), this._FileSuffix, this._Extension);
+                return String.Format("{0}{1}{2}{3}", this._FilePrefix, System.DateTime.Now.ToString("yyyyMMdd"), this._FileSuffix, this._Extension);
             }
         }
 

@@ -443,7 +443,7 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
                 if (mainLogFileInfo.Exists)
                 {
                     logFileInfoToDelete.Add(mainLogFileInfo);
-                    actualSizeBytes += (long)mainLogFileInfo.Length;
+                    actualSizeBytes += mainLogFileInfo.Length;
                 }
 
                 DirectoryInfo logsPath = new DirectoryInfo(settings.LogDirPath);
@@ -453,7 +453,7 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
                     foreach (FileInfo logFileInfo in previousLogFiles)
                     {
                         logFileInfoToDelete.Add(logFileInfo);
-                        actualSizeBytes += (long)logFileInfo.Length;
+                        actualSizeBytes += logFileInfo.Length;
                     }
                 }
 
@@ -490,16 +490,16 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
             switch (FileSizeFormat)
             {
                 case FileSizeFormats.B:
-                    LogFileBytesSize = (long)FileSize;
+                    LogFileBytesSize = FileSize;
                     break;
                 case FileSizeFormats.Kb:
-                    LogFileBytesSize = (long)FileSize * 1024;
+                    LogFileBytesSize = FileSize * 1024;
                     break;
                 case FileSizeFormats.Mb:
-                    LogFileBytesSize = (long)FileSize * (long)System.Math.Pow(1024, 2);
+                    LogFileBytesSize = FileSize * (long)System.Math.Pow(1024, 2);
                     break;
                 case FileSizeFormats.Gb:
-                    LogFileBytesSize = (long)FileSize * (long)System.Math.Pow(1024, 3);
+                    LogFileBytesSize = FileSize * (long)System.Math.Pow(1024, 3);
                     break;
 
                 default:
@@ -518,8 +518,6 @@ namespace Obretor.Net.Tools.SDK.Core.Logging
                 // to retry.
                 using (FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read))
                 {
-                    StreamReader sr = new StreamReader(fs);
-
                     fs.Seek(0, SeekOrigin.End);
 
                     StreamWriter sw = new StreamWriter(fs, System.Text.Encoding.UTF8);

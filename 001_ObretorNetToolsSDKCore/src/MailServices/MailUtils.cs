@@ -25,8 +25,7 @@ namespace Obretor.Net.Tools.SDK.Core.MailServices
                 return false;
             }
 
-            string[] split;
-            split = value.Split('@');
+            string[] split = value.Split('@');
 
             if (split.Length != 2)
             {
