@@ -537,8 +537,7 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
         {
             // The upper bound is Count - 1, so it is -1 for an empty history; hosts can compare it
             // with CurrentHistoryIndex to enable the back and forward controls.
-            FSBrowserStatus Status = new FSBrowserStatus(CurrentPathsHistoryIndex, PathsHistory.Count - 1, _CurrentPath);
-            return Status;
+            return new FSBrowserStatus(CurrentPathsHistoryIndex, PathsHistory.Count - 1, _CurrentPath);
         }
 
         private ListViewItem GetNewListViewItem(DirectoryInfo d)
@@ -585,19 +584,19 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
             // In base alla grandezza del file ne ottiene la dimensione in Kb, MB, GB, TB o B
             if (SizeInBytes < Math.Pow(1024, 2))
             {
-                ToDisplaySize = Math.Round(Math.Ceiling((double)(SizeInBytes / 1024d)), 0);
+                ToDisplaySize = Math.Round(Math.Ceiling(SizeInBytes / 1024d), 0);
                 FileSizeString = string.Format("{0} Kb", ToDisplaySize.ToString());
             } else if (SizeInBytes < Math.Pow(1024, 3))
             {
-                ToDisplaySize = Math.Round(Math.Ceiling((double)(SizeInBytes / Math.Pow(1024, 2))), 0);
+                ToDisplaySize = Math.Round(Math.Ceiling(SizeInBytes / Math.Pow(1024, 2)), 0);
                 FileSizeString = string.Format("{0} MB", ToDisplaySize.ToString());
             } else if (SizeInBytes < Math.Pow(1024, 4))
             {
-                ToDisplaySize = Math.Round(Math.Ceiling((double)(SizeInBytes / Math.Pow(1024, 3))), 0);
+                ToDisplaySize = Math.Round(Math.Ceiling(SizeInBytes / Math.Pow(1024, 3)), 0);
                 FileSizeString = string.Format("{0} GB", ToDisplaySize.ToString());
             } else if (SizeInBytes < Math.Pow(1024, 5))
             {
-                ToDisplaySize = Math.Round(Math.Ceiling((double)(SizeInBytes / Math.Pow(1024, 4))), 0);
+                ToDisplaySize = Math.Round(Math.Ceiling(SizeInBytes / Math.Pow(1024, 4)), 0);
                 FileSizeString = string.Format("{0} TB", ToDisplaySize.ToString());
             }
             else
@@ -805,12 +804,12 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
             }
             else
             {
-                List<FileSystemInfo> SelectedISInfos = new List<FileSystemInfo>();
+                List<FileSystemInfo> SelectedFSInfos = new List<FileSystemInfo>();
                 foreach (ListViewItem item in MainListView.SelectedItems)
                 {
-                    SelectedISInfos.Add((FileSystemInfo)item.Tag);
+                    SelectedFSInfos.Add((FileSystemInfo)item.Tag);
                 }
-                SelectedItemsChangedAfterDoubleClick.Invoke(this, new FSBrowserSelectionChangedEventArgs(SelectedISInfos.ToArray()));
+                SelectedItemsChangedAfterDoubleClick.Invoke(this, new FSBrowserSelectionChangedEventArgs(SelectedFSInfos.ToArray()));
             }
         }
 
@@ -832,12 +831,12 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
             }
             else
             {
-                List<FileSystemInfo> SelectedISInfos = new List<FileSystemInfo>();
+                List<FileSystemInfo> SelectedFSInfos = new List<FileSystemInfo>();
                 foreach (ListViewItem item in MainListView.SelectedItems)
                 {
-                    SelectedISInfos.Add((FileSystemInfo)item.Tag);
+                    SelectedFSInfos.Add((FileSystemInfo)item.Tag);
                 }
-                SelectedItemsChangedAfterEnter.Invoke(this, new FSBrowserSelectionChangedEventArgs(SelectedISInfos.ToArray()));
+                SelectedItemsChangedAfterEnter.Invoke(this, new FSBrowserSelectionChangedEventArgs(SelectedFSInfos.ToArray()));
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 
 namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
@@ -22,15 +21,6 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
 
         private IContainer components;
 
-        /// <summary>
-        /// Starts as an empty handler so the event can be raised without a null check, even when no
-        /// subscriber is attached.
-        /// </summary>
-        private ErrorRaisingHandler _errorRaising = delegate(object param0, FileSystemBrowser.FSBrowserRaisedErrorEventArgs param1)
-        {
-            return;
-        };
-
         /// <summary />
         public OpenFileDialog()
         {
@@ -46,38 +36,10 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
 
         /// <summary>
         /// Этот метод вызывается при возникновении ошибки при работе файлового диалога.
+        /// Starts as an empty handler so the event can be raised without a null check, even when no
+        /// subscriber is attached.
         /// </summary>
-        public event ErrorRaisingHandler ErrorRaising
-        {
-            add
-            {
-                // Lock-free add: combine with the snapshot and publish only if no other thread
-                // changed the field meanwhile; otherwise retry with the newer value.
-                ErrorRaisingHandler current = this._errorRaising;
-                ErrorRaisingHandler previous;
-                do
-                {
-                    previous = current;
-                    ErrorRaisingHandler combined = (ErrorRaisingHandler)Delegate.Combine(previous, value);
-                    current = Interlocked.CompareExchange<ErrorRaisingHandler>(ref this._errorRaising, combined, previous);
-                }
-                while (current != previous);
-            }
-            remove
-            {
-                // Same compare-and-retry loop as add, so concurrent removals and additions are
-                // never lost.
-                ErrorRaisingHandler current = this._errorRaising;
-                ErrorRaisingHandler previous;
-                do
-                {
-                    previous = current;
-                    ErrorRaisingHandler reduced = (ErrorRaisingHandler)Delegate.Remove(previous, value);
-                    current = Interlocked.CompareExchange<ErrorRaisingHandler>(ref this._errorRaising, reduced, previous);
-                }
-                while (current != previous);
-            }
-        }
+        public event ErrorRaisingHandler ErrorRaising = delegate { };
 
         /// <summary>
         /// Возвращает диалоговое окно для использования.
@@ -268,9 +230,9 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
         private void dialog_ErrorRaising
             (object Sender, FileSystemBrowser.FSBrowserRaisedErrorEventArgs Args)
         {
-            // Safe to invoke directly because the field always holds at least the empty starting
+            // Safe to invoke directly because the event always holds at least the empty starting
             // handler and removal cannot take that one out.
-            this._errorRaising(Sender, Args);
+            this.ErrorRaising(Sender, Args);
         }
 
         protected override void Dispose(bool disposing)

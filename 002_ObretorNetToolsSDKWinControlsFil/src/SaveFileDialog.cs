@@ -12,12 +12,7 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
         SaveFileDialogForm _dialog;
         public delegate void ErrorRaisingHandler(object Sender, FileSystemBrowser.FSBrowserRaisedErrorEventArgs Args);
         #region ErrorRaising
-        private ErrorRaisingHandler _errorRaising = delegate(object sender, FileSystemBrowser.FSBrowserRaisedErrorEventArgs args) { };
-        public event ErrorRaisingHandler ErrorRaising
-        {
-            add { var current = _errorRaising; ErrorRaisingHandler previous; do { previous = current; var combined = (ErrorRaisingHandler)System.Delegate.Combine(previous, value); current = System.Threading.Interlocked.CompareExchange(ref _errorRaising, combined, previous); } while (current != previous); }
-            remove { var current = _errorRaising; ErrorRaisingHandler previous; do { previous = current; var combined = (ErrorRaisingHandler)System.Delegate.Remove(previous, value); current = System.Threading.Interlocked.CompareExchange(ref _errorRaising, combined, previous); } while (current != previous); }
-        }
+        public event ErrorRaisingHandler ErrorRaising = delegate { };
         #endregion
         #endregion
 
@@ -115,7 +110,7 @@ namespace Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs
         #region ErrorRaising Delegate Method
         void dialog_ErrorRaising(object Sender, FileSystemBrowser.FSBrowserRaisedErrorEventArgs Args)
         {
-            _errorRaising(Sender, Args);
+            ErrorRaising(Sender, Args);
         }
         #endregion
         #endregion
