@@ -59,29 +59,29 @@ namespace ExpoAcc
 
             Console.WriteLine(fullAssemblyName);
 
-            Assembly onwer = Assembly.GetExecutingAssembly();
+            Assembly owner = Assembly.GetExecutingAssembly();
 
             // Keeps only the simple name before the first comma; a name with no comma is already
             // the simple name.
-            string par = fullAssemblyName.Split(',')[0];
+            string simpleName = fullAssemblyName.Split(',')[0];
 
             // The resource must be named namespace, simple name, ".dll", e.g. "ExpoAcc.Foo.dll"
             // for "Foo, Version=...".
-            string resName = $"{RESOURCES_NAMESPACE}.{par}.dll";
+            string resName = $"{RESOURCES_NAMESPACE}.{simpleName}.dll";
             byte[] assemblyData = null;
 
             Assembly assembly = null;
-            using (Stream stream = onwer.GetManifestResourceStream(resName))
+            using (Stream stream = owner.GetManifestResourceStream(resName))
             {
                 // Either the file is not existed or it is not mark as embedded resource
                 if (stream == null)
                     return false;
 
                 // Get byte[] from the file from embedded resource
-                assemblyData = new byte[checked((int)stream.Length - 1 + 1)];
+                assemblyData = new byte[checked((int)stream.Length)];
                 // A single Read call is assumed to fill the whole buffer; the byte count is not
                 // checked.
-                var unused = stream.Read(assemblyData, 0, checked((int)stream.Length));
+                stream.Read(assemblyData, 0, checked((int)stream.Length));
                 try
                 {
                     assembly = Assembly.Load(assemblyData);
@@ -89,12 +89,9 @@ namespace ExpoAcc
                     dic.Add(fullAssemblyName, assembly);
                     return true;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    // A load failure is recorded and cleared at once, so the caller only sees
-                    // false.
-                    ProjectData.SetProjectError(ex);
-                    ProjectData.ClearProjectError();
+                    // A load failure is dropped, so the caller only sees false.
                 }
             }
 

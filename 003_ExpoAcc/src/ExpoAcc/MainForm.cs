@@ -678,7 +678,7 @@ namespace ExpoAcc
 
                 // The ordinal, case-sensitive comparison means only upper-case "TOP" gets the
                 // services table.
-                if (Operators.CompareString(AppParams.TipoEsportazione, "TOP", false) == 0)
+                if (AppParams.TipoEsportazione == "TOP")
                 {
                     short tipoServizi = 1;
                     CreaServizi(ref AppParams.NomeDB, ref tipoServizi);
@@ -880,11 +880,11 @@ namespace ExpoAcc
                 {
                     // Existence is checked under the application's install directory, but the file
                     // is opened from the working directory.
-                    if (Operators.CompareString(FileSystem.Dir(My.MyProject.Application.Info.DirectoryPath + @"\TOPIANIF.MDB", FileAttribute.Normal), "", false) != 0)
+                    if (FileSystem.Dir(My.MyProject.Application.Info.DirectoryPath + @"\TOPIANIF.MDB", FileAttribute.Normal) != "")
                     {
                         accdb.Open("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + MyApp.AppWorkingDirectory + @"\TOPIANIF.MDB", "", "", -1);
                     }
-                    else if (Operators.CompareString(FileSystem.Dir(My.MyProject.Application.Info.DirectoryPath + @"\TOP1.MDB", FileAttribute.Normal), "", false) != 0)
+                    else if (FileSystem.Dir(My.MyProject.Application.Info.DirectoryPath + @"\TOP1.MDB", FileAttribute.Normal) != "")
                     {
                         accdb.Open("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + MyApp.AppWorkingDirectory + @"\TOP1.MDB", "", "", -1);
                         // When only TOP1.MDB is found, the method returns after opening it and

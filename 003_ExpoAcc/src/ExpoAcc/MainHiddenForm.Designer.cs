@@ -13,40 +13,15 @@ namespace ExpoAcc
 	[global::Microsoft.VisualBasic.CompilerServices.DesignerGenerated()]
 	internal class MainHiddenForm : System.Windows.Forms.Form
 	{
-		static List<WeakReference> __ENCList = new List<WeakReference>();
-		
 		public MainHiddenForm()
 		{
 			Load += new System.EventHandler(Form_Load);
 			FormClosing += new System.Windows.Forms.FormClosingEventHandler(MainHiddenForm_FormClosing);
 			MyApp.ProgressDialog.CloseDialogRequested += new System.EventHandler(ProgressDialog_CloseDialogRequested);
-			__ENCAddToList(this);
 			
 			this.StartTime = System.DateTime.Now;
 			
 			InitializeComponent();
-		}
-		[System.Diagnostics.DebuggerNonUserCode()]
-		private static void __ENCAddToList(object value)
-		{
-			var list = __ENCList;
-			lock (list) {
-				if (list.Count == list.Capacity)
-				{
-					int i = 0;
-					for (int index = 0; index < list.Count; index++) {
-						if (list[index].IsAlive) {
-							if (index != i) {
-								list[i] = list[index];
-							}
-							i++;
-						}
-					}
-					list.RemoveRange(i, list.Count - i);
-					list.Capacity = list.Count;
-				}
-				list.Add(new WeakReference(RuntimeHelpers.GetObjectValue(value)));
-			}
 		}
 
 		/// <summary>
@@ -104,21 +79,21 @@ namespace ExpoAcc
 			[System.Diagnostics.DebuggerNonUserCode(), System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 			set
 			{
-				System.ComponentModel.RunWorkerCompletedEventHandler value1 = new System.ComponentModel.RunWorkerCompletedEventHandler(ExportWorker_RunWorkerCompleted);
-				System.ComponentModel.ProgressChangedEventHandler value2 = new System.ComponentModel.ProgressChangedEventHandler(ExportWorker_ProgressChanged);
-				System.ComponentModel.DoWorkEventHandler value3 = new System.ComponentModel.DoWorkEventHandler(ExportWorker_DoWork);
+				System.ComponentModel.RunWorkerCompletedEventHandler completedHandler = new System.ComponentModel.RunWorkerCompletedEventHandler(ExportWorker_RunWorkerCompleted);
+				System.ComponentModel.ProgressChangedEventHandler progressChangedHandler = new System.ComponentModel.ProgressChangedEventHandler(ExportWorker_ProgressChanged);
+				System.ComponentModel.DoWorkEventHandler doWorkHandler = new System.ComponentModel.DoWorkEventHandler(ExportWorker_DoWork);
 				if (this._ExportWorker != null)
 				{
-					this._ExportWorker.RunWorkerCompleted -= value1;
-					this._ExportWorker.ProgressChanged -= value2;
-					this._ExportWorker.DoWork -= value3;
+					this._ExportWorker.RunWorkerCompleted -= completedHandler;
+					this._ExportWorker.ProgressChanged -= progressChangedHandler;
+					this._ExportWorker.DoWork -= doWorkHandler;
 				}
 				this._ExportWorker = value;
 				if (this._ExportWorker != null)
 				{
-					this._ExportWorker.RunWorkerCompleted += value1;
-					this._ExportWorker.ProgressChanged += value2;
-					this._ExportWorker.DoWork += value3;
+					this._ExportWorker.RunWorkerCompleted += completedHandler;
+					this._ExportWorker.ProgressChanged += progressChangedHandler;
+					this._ExportWorker.DoWork += doWorkHandler;
 				}
 			}
 		}
@@ -134,7 +109,7 @@ namespace ExpoAcc
 				int i = 1;
 				do {
 					string tmpA = Strings.Mid(tmppath, tmppath.Length - i, 1);
-					if (Operators.CompareString(tmpA, System.IO.Path.DirectorySeparatorChar.ToString(), false) == 0)
+					if (tmpA == System.IO.Path.DirectorySeparatorChar.ToString())
 					{
 						PathDirCorrente = Strings.Left(tmppath, tmppath.Length - i);
 					}
@@ -153,7 +128,7 @@ namespace ExpoAcc
 					}
 					case 1:
 					{
-						if (Operators.CompareString(parametri[0], "NO", false) == 0)
+						if (parametri[0] == "NO")
 						{
 							MyApp.AppParams.CommandLineMode = true;
 						}
@@ -171,7 +146,7 @@ namespace ExpoAcc
 						MyApp.AppParams.TipoEsportazione = parametri[0];
 						NomeFile = parametri[1];
 						MyApp.AppParams.TipoCaricamentoDati = parametri[2];
-						if (Operators.CompareString(MyApp.AppParams.TipoCaricamentoDati.ToUpper(), "I", false) != 0)
+						if (MyApp.AppParams.TipoCaricamentoDati.ToUpper() != "I")
 						{
 							//Delete the temporary file
 							string percorso = System.IO.Path.Combine(MyApp.AppWorkingDirectory, MyApp.AppParams.TipoEsportazione + "1.mdb");
@@ -246,7 +221,7 @@ namespace ExpoAcc
 					}
 					default:
 					{
-						if (Operators.CompareString(MyApp.AppParams.TipoEsportazione.ToUpper(), "I", false) == 0)
+						if (MyApp.AppParams.TipoEsportazione.ToUpper() == "I")
 						{
 							//Caricamento Interattivo
 							PathDialog = new Obretor.Net.Tools.SDK.WinControls.FileSystemDialogs.SaveFileDialog();
@@ -288,34 +263,25 @@ namespace ExpoAcc
 				MyApp.AppParams.InputFilePath = NomeFile;
 				
 				ExportWorkerStartInfo startupInfo = new ExportWorkerStartInfo();
-				ExportWorkerStartInfo arg0 = startupInfo;
-				arg0.AppParams = MyApp.AppParams;
-				arg0.FlagWEB = false;
-				arg0.NomeFile = NomeFile;
-				arg0 = null;
+				startupInfo.AppParams = MyApp.AppParams;
+				startupInfo.FlagWEB = false;
+				startupInfo.NomeFile = NomeFile;
 				ExportWorker.RunWorkerAsync(startupInfo);
 				return true;
 			} catch (ExpoAcc.AccessExport.InvalidAccFileHeaderException ex) {
-				ProjectData.SetProjectError(ex);
-				var fe = ex;
-				MyApp.Logs.AppendError(fe);
+				MyApp.Logs.AppendError(ex);
 				if (!MyApp.AppParams.CommandLineMode && MessageBox.Show("Il file specificato in input non è corretto." + Constants.vbCrLf + "Si desidera visualizzare gli errori rilevati?", ExpoAcc.My.MyProject.Application.Info.Title, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == System.Windows.Forms.DialogResult.Yes)
 				{
-					ShowAlertMessage(fe.Message);
+					ShowAlertMessage(ex.Message);
 				}
-				ProjectData.ClearProjectError();
 				return false;
 			} catch (System.IO.FileNotFoundException ex) {
-				ProjectData.SetProjectError(ex);
-				var fex = ex;
-				MyApp.Logs.AppendError(fex);
+				MyApp.Logs.AppendError(ex);
 				ShowAlertMessage("Esportazione fallita. Il file specificato non esiste.");
-				ProjectData.ClearProjectError();
 				return false;
 			} catch (Exception ex) {
 				ProjectData.SetProjectError(ex);
-				var aex = ex;
-				MyApp.Logs.AppendError(aex);
+				MyApp.Logs.AppendError(ex);
 				int ErrNumber = Information.Err().Number;
 				if (ErrNumber == 9)
 				{
@@ -396,7 +362,7 @@ namespace ExpoAcc
 					
 					string pathDestLocale = Obretor.Net.Tools.SDK.Core.PathsUtils.CombineWinPath(pathFileLocale, System.IO.Path.GetFileNameWithoutExtension(NomeFile) + ".zip");
 					string pathDestUrl = Obretor.Net.Tools.SDK.Core.PathsUtils.CombineUrl(pathFileRemoto, System.IO.Path.GetFileNameWithoutExtension(NomeFile) + ".zip");
-					while (Operators.CompareString(FileSystem.Dir(pathDestLocale, FileAttribute.Normal), "", false) == 0 && Conta < attesa)
+					while (FileSystem.Dir(pathDestLocale, FileAttribute.Normal) == "" && Conta < attesa)
 					{
 						Application.DoEvents();
 						System.Threading.Thread.Sleep(1000);
@@ -404,7 +370,7 @@ namespace ExpoAcc
 					}
 					System.Threading.Thread.Sleep(1111);
 					Application.DoEvents();
-					if (Operators.CompareString(FileSystem.Dir(pathDestLocale, FileAttribute.Normal), "", false) == 0)
+					if (FileSystem.Dir(pathDestLocale, FileAttribute.Normal) == "")
 					{
 						throw new System.IO.FileNotFoundException("Impossibile creare il file compresso per il terminale", pathDestLocale);
 					}
@@ -445,7 +411,7 @@ namespace ExpoAcc
 				{
 					string nomeHardDisk;
 					string nomeTemp;
-					if (Operators.CompareString(AppParams.TipoEsportazione.ToUpper(), "I", false) == 0)
+					if (AppParams.TipoEsportazione.ToUpper() == "I")
 					{
 						nomeHardDisk = AppParams.NomeDB;
 						nomeTemp = AppParams.NomeDB;
@@ -473,7 +439,7 @@ namespace ExpoAcc
 					}
 					DeleteTempDbAnCompact(AppParams.TipoEsportazione, AppParams.FilePathWhereSave, ref AppParams.NomeDB);
 					
-					if (Operators.CompareString(AppParams.TipoEsportazione, "TOP", false) == 0)
+					if (AppParams.TipoEsportazione == "TOP")
 					{
 						CreaServizi(ref AppParams.NomeDB, 1);
 					}
@@ -497,14 +463,14 @@ namespace ExpoAcc
 				{
 					string percorso = System.IO.Path.Combine(MyApp.AppWorkingDirectory, AppParams.TipoEsportazione + "1.mdb");
 					//Sotto opzione caricamento dati scelta o contenuto disco fisso
-					if (Operators.CompareString(AppParams.TipoCaricamentoDati.ToUpper(), "I", false) == 0 && !System.IO.File.Exists(percorso))
+					if (AppParams.TipoCaricamentoDati.ToUpper() == "I" && !System.IO.File.Exists(percorso))
 					{
 						//per caricamento storico locale
 						AppParams.TipoCaricamentoDati = "S";
 					}
 					
 					//Estraggo la modalità di esportazione per INGRESSI
-					if (Operators.CompareString(AppParams.TipoCaricamentoDati.ToUpper(), "I", false) == 0)
+					if (AppParams.TipoCaricamentoDati.ToUpper() == "I")
 					{
 						ExpoAcc.AccessExport.ExportService.ExportModalities exportModality = ExpoAcc.AccessExport.ExportService.GetModality(AppParams.TipoEsportazione);
 						
@@ -608,7 +574,7 @@ namespace ExpoAcc
 				string PathFileSource = Obretor.Net.Tools.SDK.Core.PathsUtils.CombineWinPath(MyApp.ObretorTempDirPath, NomeDB);
 				string PathDestFileDbc = Obretor.Net.Tools.SDK.Core.PathsUtils.CombineWinPath(MyApp.AppWorkingDirectory, NomeDB);
 				//Se l'esportazione non è in modalità interattiva si compatta la copia DB dell'expo di Access
-				if (Operators.CompareString(TipoEsportazione.ToUpper(), "I", false) != 0)
+				if (TipoEsportazione.ToUpper() != "I")
 				{
 					if (FilePathWhereSave.Trim().Length == 0)
 					{
@@ -650,16 +616,13 @@ namespace ExpoAcc
 						}
 					}
 				}
-				if (Operators.CompareString(TipoEsportazione.ToUpper(), "I", false) == 0 && System.IO.File.Exists(PathFileSource))
+				if (TipoEsportazione.ToUpper() == "I" && System.IO.File.Exists(PathFileSource))
 				{
 					//Elimino il DB provvisorio da temp
 					Obretor.Net.Tools.SDK.Core.FilesUtils.TryToDelete(PathFileSource, true);
 				}
 			} catch (Exception ex) {
-				ProjectData.SetProjectError(ex);
-				var aex = ex;
-				MyApp.Logs.AppendError(aex);
-				ProjectData.ClearProjectError();
+				MyApp.Logs.AppendError(ex);
 				//Senza database a destinazione l'esportazione non è riuscita
 				throw;
 			}
@@ -688,10 +651,10 @@ namespace ExpoAcc
 				{
 					connSERV.Open("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + MyApp.AppWorkingDirectory + @"\" + DbName, "", "", -1);
 				} else {
-					if (Operators.CompareString(FileSystem.Dir(ExpoAcc.My.MyProject.Application.Info.DirectoryPath + @"\TOPIANIF.MDB", FileAttribute.Normal), "", false) != 0)
+					if (FileSystem.Dir(ExpoAcc.My.MyProject.Application.Info.DirectoryPath + @"\TOPIANIF.MDB", FileAttribute.Normal) != "")
 					{
 						connSERV.Open("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + MyApp.AppWorkingDirectory + @"\TOPIANIF.MDB", "", "", -1);
-					} else if (Operators.CompareString(FileSystem.Dir(ExpoAcc.My.MyProject.Application.Info.DirectoryPath + @"\TOP1.MDB", FileAttribute.Normal), "", false) != 0)
+					} else if (FileSystem.Dir(ExpoAcc.My.MyProject.Application.Info.DirectoryPath + @"\TOP1.MDB", FileAttribute.Normal) != "")
 					{
 						connSERV.Open("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + MyApp.AppWorkingDirectory + @"\TOP1.MDB", "", "", -1);
 					}
@@ -719,25 +682,25 @@ namespace ExpoAcc
 				{
 					rsDestinazione.AddNew();
 					
-					rsDestinazione.Fields["servizio"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["servizio"].Value);
-					rsDestinazione.Fields["descrizione"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["descrizione"].Value);
-					rsDestinazione.Fields["operatore"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["operatore"].Value);
-					rsDestinazione.Fields["stat"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["stat"].Value);
-					rsDestinazione.Fields["descrizione stat"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["descrizione stat"].Value);
-					rsDestinazione.Fields["stat espl"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["stat espl"].Value);
-					rsDestinazione.Fields["descrizione stat espl"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["descrizione stat espl"].Value);
-					rsDestinazione.Fields["dest"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["dest"].Value);
-					rsDestinazione.Fields["descrizione dest"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["descrizione dest"].Value);
-					rsDestinazione.Fields["dest1"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["dest1"].Value);
-					rsDestinazione.Fields["descrizione dest1"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["descrizione dest1"].Value);
-					rsDestinazione.Fields["Rag1"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["Rag1"].Value);
-					rsDestinazione.Fields["Des Raggruppamento1"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["Des Raggruppamento1"].Value);
-					rsDestinazione.Fields["Rag2"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["Rag2"].Value);
-					rsDestinazione.Fields["Des Raggruppamento2"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["Des Raggruppamento2"].Value);
-					rsDestinazione.Fields["Rag3"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["Rag3"].Value);
-					rsDestinazione.Fields["Des Raggruppamento3"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["Des Raggruppamento3"].Value);
-					rsDestinazione.Fields["Rag4"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["Rag4"].Value);
-					rsDestinazione.Fields["Des Raggruppamento4"].Value = RuntimeHelpers.GetObjectValue(rsServizi.Fields["Des Raggruppamento4"].Value);
+					rsDestinazione.Fields["servizio"].Value = rsServizi.Fields["servizio"].Value;
+					rsDestinazione.Fields["descrizione"].Value = rsServizi.Fields["descrizione"].Value;
+					rsDestinazione.Fields["operatore"].Value = rsServizi.Fields["operatore"].Value;
+					rsDestinazione.Fields["stat"].Value = rsServizi.Fields["stat"].Value;
+					rsDestinazione.Fields["descrizione stat"].Value = rsServizi.Fields["descrizione stat"].Value;
+					rsDestinazione.Fields["stat espl"].Value = rsServizi.Fields["stat espl"].Value;
+					rsDestinazione.Fields["descrizione stat espl"].Value = rsServizi.Fields["descrizione stat espl"].Value;
+					rsDestinazione.Fields["dest"].Value = rsServizi.Fields["dest"].Value;
+					rsDestinazione.Fields["descrizione dest"].Value = rsServizi.Fields["descrizione dest"].Value;
+					rsDestinazione.Fields["dest1"].Value = rsServizi.Fields["dest1"].Value;
+					rsDestinazione.Fields["descrizione dest1"].Value = rsServizi.Fields["descrizione dest1"].Value;
+					rsDestinazione.Fields["Rag1"].Value = rsServizi.Fields["Rag1"].Value;
+					rsDestinazione.Fields["Des Raggruppamento1"].Value = rsServizi.Fields["Des Raggruppamento1"].Value;
+					rsDestinazione.Fields["Rag2"].Value = rsServizi.Fields["Rag2"].Value;
+					rsDestinazione.Fields["Des Raggruppamento2"].Value = rsServizi.Fields["Des Raggruppamento2"].Value;
+					rsDestinazione.Fields["Rag3"].Value = rsServizi.Fields["Rag3"].Value;
+					rsDestinazione.Fields["Des Raggruppamento3"].Value = rsServizi.Fields["Des Raggruppamento3"].Value;
+					rsDestinazione.Fields["Rag4"].Value = rsServizi.Fields["Rag4"].Value;
+					rsDestinazione.Fields["Des Raggruppamento4"].Value = rsServizi.Fields["Des Raggruppamento4"].Value;
 					
 					// Successivo record sorgente
 					rsDestinazione.MoveNext();
@@ -745,10 +708,8 @@ namespace ExpoAcc
 				}
 				
 			} catch (Exception ex) {
-				ProjectData.SetProjectError(ex);
-				var aex = ex;
-				MyApp.Logs.AppendError(aex);
-				throw aex;
+				MyApp.Logs.AppendError(ex);
+				throw ex;
 			} finally {
 				if (conn != null)
 				{
@@ -776,7 +737,7 @@ namespace ExpoAcc
 				while (Sec < timeout)
 				{
 					string Txt = ExpoAcc.My.MyProject.Computer.Clipboard.GetText();
-					if ((Operators.CompareString(Txt, null, false) == 0 | Operators.CompareString(Txt, "", false) == 0) || Operators.CompareString(Txt, "@OBRETOR=OK", false) == 0)
+					if (string.IsNullOrEmpty(Txt) || Txt == "@OBRETOR=OK")
 					{
 						if (System.IO.File.Exists(filePath))
 						{
@@ -793,11 +754,10 @@ namespace ExpoAcc
 				}
 			} catch (Exception ex) {
 				ProjectData.SetProjectError(ex);
-				var fex = ex;
-				MyApp.Logs.AppendError(fex);
+				MyApp.Logs.AppendError(ex);
 				if (Information.Err().Number != 521)
 				{
-					throw fex;
+					throw ex;
 				}
 				ProjectData.ClearProjectError();
 			}
@@ -852,60 +812,15 @@ namespace ExpoAcc
 				ShowStatistics
 			}
 			
-			[global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-			private ExportWorkerProgressInfo.ProgressStatuses _Status;
-			
-			[global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-			private int _CurrentLine;
-			
-			[global::System.Diagnostics.DebuggerBrowsableAttribute(global::System.Diagnostics.DebuggerBrowsableState.Never)]
-			private int _TotalLinesCount;
-			
 			public ExportWorkerProgressInfo()
 			{
 			}
 			
-			public ExportWorkerProgressInfo.ProgressStatuses Status
-			{
-				[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-				get
-				{
-					return this._Status;
-				}
-				[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-				set
-				{
-					this._Status = value;
-				}
-			}
+			public ExportWorkerProgressInfo.ProgressStatuses Status { get; set; }
 			
-			public int CurrentLine
-			{
-				[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-				get
-				{
-					return this._CurrentLine;
-				}
-				[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-				set
-				{
-					this._CurrentLine = value;
-				}
-			}
+			public int CurrentLine { get; set; }
 			
-			public int TotalLinesCount
-			{
-				[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-				get
-				{
-					return this._TotalLinesCount;
-				}
-				[global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-				set
-				{
-					this._TotalLinesCount = value;
-				}
-			}
+			public int TotalLinesCount { get; set; }
 		}
 		
 		public class ExportWorkerCompletedInfo
@@ -1007,10 +922,7 @@ namespace ExpoAcc
 				ExecExport(new ExpoAcc.AccessExport.ExportService.ReportProgressDelegate(ExportService_ReportProgress), ExportInfo.AppParams, ExportInfo.NomeFile, ExportInfo.FlagWEB, ref GeneratedTerminalData, ref GeneratedTerminalFileName);
 				e.Result = ExportWorkerCompletedInfo.GetSuccesfullyCompleted(ExportInfo.AppParams, GeneratedTerminalData, GeneratedTerminalFileName);
 			} catch (Exception ex) {
-				ProjectData.SetProjectError(ex);
-				var aex = ex;
-				e.Result = ExportWorkerCompletedInfo.GetFailed(ExportInfo.AppParams, aex);
-				ProjectData.ClearProjectError();
+				e.Result = ExportWorkerCompletedInfo.GetFailed(ExportInfo.AppParams, ex);
 			}
 		}
 		
@@ -1154,10 +1066,7 @@ namespace ExpoAcc
 				}
 				Close();
 			} catch (Exception ex) {
-				ProjectData.SetProjectError(ex);
-				var aex = ex;
-				MyApp.Logs.AppendError(aex);
-				ProjectData.ClearProjectError();
+				MyApp.Logs.AppendError(ex);
 				Close();
 			}
 		}

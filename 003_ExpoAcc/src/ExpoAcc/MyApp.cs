@@ -50,8 +50,7 @@ namespace ExpoAcc
 		{
 			get
 			{
-				bool ret = false;
-				return ret;
+				return false;
 			}
 		}
 
@@ -176,14 +175,11 @@ namespace ExpoAcc
 			}
 			catch (Exception ex)
 			{
-				ProjectData.SetProjectError(ex);
-				var Exception = ex;
 				// Any failure in the steps above is logged and swallowed. Callers must check
 				// Initialized instead of catching an exception.
 				if (_Logs != null)
-					_Logs.AppendError(Exception.ToString());
+					_Logs.AppendError(ex.ToString());
 				_Initialized = false;
-				ProjectData.ClearProjectError();
 			}
 		}
 
@@ -202,50 +198,18 @@ namespace ExpoAcc
 			}
 		}
 
-			public class ProgressInfo
+		public class ProgressInfo
+		{
+			public string Line1 { get; set; }
+
+			public string Line2 { get; set; }
+
+			public ProgressInfo(string Line1, string Line2)
 			{
-				[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-				private string _Line1;
-
-				public string Line1
-				{
-					[DebuggerNonUserCode]
-					get
-					{
-						return _Line1;
-					}
-
-					[DebuggerNonUserCode]
-					set
-					{
-						_Line1 = value;
-					}
-				}
-
-				[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-				private string _Line2;
-
-				public string Line2
-				{
-					[DebuggerNonUserCode]
-					get
-					{
-						return _Line2;
-					}
-
-					[DebuggerNonUserCode]
-					set
-					{
-						_Line2 = value;
-					}
-				}
-
-				public ProgressInfo(string Line1, string Line2)
-				{
-					_Line1 = Line1;
-					_Line2 = Line2;
-				}
+				this.Line1 = Line1;
+				this.Line2 = Line2;
 			}
+		}
 
 	}
 }

@@ -26,10 +26,7 @@ namespace ExpoAcc
 
 			catch (Exception ex)
 			{
-				ProjectData.SetProjectError(ex);
-				var Exception = ex;
-				ErrorManagement(Exception);
-				ProjectData.ClearProjectError();
+				ErrorManagement(ex);
 			}
 			finally
 			{
@@ -48,11 +45,8 @@ namespace ExpoAcc
 			}
 			catch (Exception ex)
 			{
-				ProjectData.SetProjectError(ex);
-				var Exception = ex;
-				MessageBox.Show("Assembly resolution failed: " + args.Name + "\r\n\r\n" + Exception.ToString());
+				MessageBox.Show("Assembly resolution failed: " + args.Name + "\r\n\r\n" + ex.ToString());
 				ret = null;
-				ProjectData.ClearProjectError();
 			}
 			return ret;
 		}

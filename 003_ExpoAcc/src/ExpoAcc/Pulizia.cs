@@ -67,8 +67,7 @@ namespace ExpoAcc
 		/// </summary>
 		public static IniFileManager LoadNew(string iniFilePath)
 		{
-			IniFileManager result = new IniFileManager(iniFilePath);
-			return result;
+			return new IniFileManager(iniFilePath);
 		}
 
 		private IniFileManager(string filePath)
@@ -102,8 +101,7 @@ namespace ExpoAcc
 				{
 						get
 						{
-								string result = _Indici_campiAggiuntiESP;
-								return result;
+								return _Indici_campiAggiuntiESP;
 						}
 				}
 
@@ -111,8 +109,7 @@ namespace ExpoAcc
 				{
 						get
 						{
-								string result = _Indici_campiAggiuntiBIG;
-								return result;
+								return _Indici_campiAggiuntiBIG;
 						}
 				}
 
@@ -120,8 +117,7 @@ namespace ExpoAcc
 				{
 						get
 						{
-								string result = _Indici_campiAggiuntiTOP;
-								return result;
+								return _Indici_campiAggiuntiTOP;
 						}
 				}
 
@@ -129,8 +125,7 @@ namespace ExpoAcc
 				{
 						get
 						{
-								string result = _Indici_campiAggiuntiPRA;
-								return result;
+								return _Indici_campiAggiuntiPRA;
 						}
 				}
 
@@ -138,8 +133,7 @@ namespace ExpoAcc
 				{
 						get
 						{
-								string result = _Indici_campiTOP;
-								return result;
+								return _Indici_campiTOP;
 						}
 				}
 
@@ -147,8 +141,7 @@ namespace ExpoAcc
 		{
 			get
 			{
-				bool result = this._Loaded;
-				return result;
+				return this._Loaded;
 			}
 		}
 

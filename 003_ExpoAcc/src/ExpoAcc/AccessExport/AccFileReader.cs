@@ -21,16 +21,14 @@ namespace ExpoAcc.AccessExport
 
         public static AccFileReader GetNew(string FilePath)
         {
-            AccFileReader Instance = new AccFileReader(FilePath);
-            return Instance;
+            return new AccFileReader(FilePath);
         }
 
         public static AccFileReader GetNew(string FilePath, bool CreateFileCopyIfLocked)
         {
             // Reads from a GUID-suffixed copy when the original cannot be opened. The copy is left
             // on disk after use.
-            AccFileReader Instance = new AccFileReader(GetNewFileIfLocked(FilePath));
-            return Instance;
+            return new AccFileReader(GetNewFileIfLocked(FilePath));
         }
 
         private AccFileReader(string filePath)
@@ -332,10 +330,8 @@ namespace ExpoAcc.AccessExport
                 {
                 }
             }
-            catch (IOException ex)
+            catch (IOException)
             {
-                // Mirrors the Visual Basic Err state while the exception is handled.
-                ProjectData.SetProjectError(ex);
                 var OrigFileInfo = new FileInfo(NewFileName);
                 FileInfo NewFileInfo = null;
 
@@ -350,8 +346,6 @@ namespace ExpoAcc.AccessExport
                 }
 
                 OrigFileInfo.CopyTo(NewFileName);
-
-                ProjectData.ClearProjectError();
             }
 
             return NewFileName;

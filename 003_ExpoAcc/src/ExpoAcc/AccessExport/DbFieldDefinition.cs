@@ -47,8 +47,7 @@ namespace ExpoAcc.AccessExport
 
         public static DbFieldDefinition GetNew(string Name, ObretorFieldTypes FieldType, int FieldLength)
         {
-            DbFieldDefinition Instance = new DbFieldDefinition(Name, FieldType, FieldLength);
-            return Instance;
+            return new DbFieldDefinition(Name, FieldType, FieldLength);
         }
 
         /// <summary>
@@ -128,9 +127,7 @@ namespace ExpoAcc.AccessExport
                     break;
             }
 
-            var NewFieldDef = new DbFieldDefinition(FieldName, FieldType, FieldLength);
-
-            return NewFieldDef;
+            return new DbFieldDefinition(FieldName, FieldType, FieldLength);
         }
 
         /// <summary>

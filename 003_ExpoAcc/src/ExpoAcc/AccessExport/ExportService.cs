@@ -21,8 +21,7 @@ namespace ExpoAcc.AccessExport
         /// <returns></returns>
         public static ExportService GetNew(ExportModalities Modality, string InputFilePath, string OutputMdbFilePath, String TempMdbFilePath)
         {
-            ExportService Result = new ExportService(Modality, InputFilePath, OutputMdbFilePath, TempMdbFilePath);
-            return Result;
+            return new ExportService(Modality, InputFilePath, OutputMdbFilePath, TempMdbFilePath);
         }
 
         #endregion
@@ -163,9 +162,9 @@ namespace ExpoAcc.AccessExport
                     if (ProgressDelegate != null)
                     {
                         ExportStatuses status = ExportStatuses.HeaderInitialization;
-                        long a = 0L;
-                        int b = 0;
-                        ProgressDelegate.Invoke(ref status, ref a, ref b);
+                        long currentLine = 0L;
+                        int totalLinesCount = 0;
+                        ProgressDelegate.Invoke(ref status, ref currentLine, ref totalLinesCount);
                     }
 
                     //Inizializzo l'oggetto di lettura del file
@@ -186,9 +185,9 @@ namespace ExpoAcc.AccessExport
                     if (ProgressDelegate != null)
                     {
                         ExportStatuses status = ExportStatuses.DatabaseCreation;
-                        long a = 0L;
-                        int b = 0;
-                        ProgressDelegate.Invoke(ref status, ref a, ref b);
+                        long currentLine = 0L;
+                        int totalLinesCount = 0;
+                        ProgressDelegate.Invoke(ref status, ref currentLine, ref totalLinesCount);
                     }
 
                     //Creo il contenitore
@@ -322,14 +321,12 @@ namespace ExpoAcc.AccessExport
                 if (TableAlreadyExists)
                 {
 
-                    DAO.TableDef x = mTable;
-                    x.Fields.Append(x.CreateField("ID", DAO.DataTypeEnum.dbLong, Type.Missing));
-                    x.Fields[0].Attributes = (int)DAO.FieldAttributeEnum.dbAutoIncrField;
-                    DAO.Index ind = x.CreateIndex("Indice");
+                    mTable.Fields.Append(mTable.CreateField("ID", DAO.DataTypeEnum.dbLong, Type.Missing));
+                    mTable.Fields[0].Attributes = (int)DAO.FieldAttributeEnum.dbAutoIncrField;
+                    DAO.Index ind = mTable.CreateIndex("Indice");
                     ind.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, ind.Fields, new object[] { ind.CreateField("ID") });
                     ind.Primary = true;         //Specifico che è una chiave primaria
-                    x.Indexes.Append(ind);
-                    x = null;
+                    mTable.Indexes.Append(ind);
                 }
 
                 //Gestione per la rigenerazione della struttura dei campi
@@ -361,7 +358,6 @@ namespace ExpoAcc.AccessExport
 
                 //Gestione per la rigenerazione del'indice di ricerca
 
-                DAO.TableDef x2 = mTable;
                 DAO.Index idx;
                 string[] additionalFieldsToSearch = null;
 
@@ -370,96 +366,96 @@ namespace ExpoAcc.AccessExport
 
                     case ExportService.ExportModalities.ExportESP:
 
-                        idx = x2.CreateIndex("ind_stat_web");
+                        idx = mTable.CreateIndex("ind_stat_web");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("Codice Cliente") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web1");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web1");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("Voucher") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web2");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web2");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("Cat VO") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web3");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web3");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("Zona VO") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web4");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web4");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("Inizio PR") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web5");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web5");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("t") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web6");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web6");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("servizio") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web7");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web7");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("stat") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web8");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web8");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("stat pr") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web9");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web9");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("rag1") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web10");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web10");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("rag2") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web11");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web11");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("rag3") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web12");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web12");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("rag4") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web13");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web13");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("inizio") });
-                        x2.Indexes.Append(idx);
+                        mTable.Indexes.Append(idx);
                         additionalFieldsToSearch = MyApp.IniFile.Indici_CampiAggiuntiESP.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                         break;
 
                     case ExportService.ExportModalities.ExportBIG:
 
-                        idx = x2.CreateIndex("ind_stat_web1");
+                        idx = mTable.CreateIndex("ind_stat_web1");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("cod cli") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web2");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web2");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("NOMINATIVO") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web3");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web3");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("CMP") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web4");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web4");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("AREA") });
-                        x2.Indexes.Append(idx);
+                        mTable.Indexes.Append(idx);
                         additionalFieldsToSearch = MyApp.IniFile.Indici_campiAggiuntiBIG.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                         break;
 
                     case ExportService.ExportModalities.ExportPRA:
 
-                        idx = x2.CreateIndex("ind_stat_web1");
+                        idx = mTable.CreateIndex("ind_stat_web1");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("inizio") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web2");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web2");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("stat") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web3");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web3");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("rag1") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web4");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web4");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("rag2") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web5");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web5");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("rag3") });
-                        x2.Indexes.Append(idx);
-                        idx = x2.CreateIndex("ind_stat_web6");
+                        mTable.Indexes.Append(idx);
+                        idx = mTable.CreateIndex("ind_stat_web6");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("rag4") });
-                        x2.Indexes.Append(idx);
+                        mTable.Indexes.Append(idx);
                         additionalFieldsToSearch = MyApp.IniFile.Indici_campiAggiuntiPRA.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                         break;
 
                     case ExportService.ExportModalities.ExportTOP:
 
-                        idx = x2.CreateIndex("ind_stat_web1");
+                        idx = mTable.CreateIndex("ind_stat_web1");
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField("servizio") });
-                        x2.Indexes.Append(idx);
+                        mTable.Indexes.Append(idx);
                         additionalFieldsToSearch = MyApp.IniFile.Indici_campiAggiuntiTOP.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                         break;
                 }
@@ -467,23 +463,18 @@ namespace ExpoAcc.AccessExport
                 if (additionalFieldsToSearch != null && additionalFieldsToSearch.Length > 0)
                     for (Int32 i = 0; i <= additionalFieldsToSearch.GetUpperBound(0); i++)
                     {
-                        idx = x2.CreateIndex("ind_agg_web" + i.ToString());
+                        idx = mTable.CreateIndex("ind_agg_web" + i.ToString());
                         idx.Fields.GetType().InvokeMember("Append", BindingFlags.InvokeMethod, null, idx.Fields, new object[] { idx.CreateField(additionalFieldsToSearch[i]) });
-                        x2.Indexes.Append(idx);
+                        mTable.Indexes.Append(idx);
                     }
 
-                x2.Indexes.Refresh();
-                x2 = null;
+                mTable.Indexes.Refresh();
                 dataBase.TableDefs.Append(mTable);
 
                 //Calcolo la stringa di connessione del file di access
                 string dbCns = string.Format("Provider=Microsoft.Jet.OLEDB.4.0;Data Source={0};User Id={1};Password=;", dataBase.Name, "Admin");
 
                 return dbCns;
-            }
-            catch (Exception)
-            {
-                throw;
             }
             finally
             {
@@ -522,7 +513,7 @@ namespace ExpoAcc.AccessExport
             string InsertQueryDeclarationCode = this._TableDef.GetInsertQueryDeclarationSection();
 
             System.Data.OleDb.OleDbConnection Cnn = null;
-            System.Data.OleDb.OleDbCommand knex = new System.Data.OleDb.OleDbCommand();
+            System.Data.OleDb.OleDbCommand insertCommand = new System.Data.OleDb.OleDbCommand();
             string[] CurrentLine = null;
             StringBuilder sb = new StringBuilder();
 
@@ -612,11 +603,11 @@ namespace ExpoAcc.AccessExport
                             try
                             {
                                 //Assegno la connessione al comando
-                                knex.Connection = Cnn;
+                                insertCommand.Connection = Cnn;
 
                                 //Eseguo la Query sul database
-                                using (knex = new System.Data.OleDb.OleDbCommand(sb.ToString(), Cnn))
-                                    knex.ExecuteNonQuery();
+                                using (insertCommand = new System.Data.OleDb.OleDbCommand(sb.ToString(), Cnn))
+                                    insertCommand.ExecuteNonQuery();
                             }
                             catch (Exception ex)
                             {
@@ -653,8 +644,8 @@ namespace ExpoAcc.AccessExport
                     if (ProgressDelegate != null)
                     {
                         ExportStatuses status = ExportStatuses.LineInserting;
-                        long a = accReader.CurrentFileLineIndex;
-                        ProgressDelegate.Invoke(ref status, ref a, ref totalLinesCount);
+                        long currentLine = accReader.CurrentFileLineIndex;
+                        ProgressDelegate.Invoke(ref status, ref currentLine, ref totalLinesCount);
                     }
 
                     //Incremento il counter degli identificativi
