@@ -27,7 +27,7 @@ namespace ExpoAcc.Tests
 
         public Installation(bool withTempFolder = true)
         {
-            string build = Path.Combine(RepoRoot, "003_ExpoAcc", "bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net48");
+            string build = Path.Combine(RepoRoot, "ExpoAcc", "bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net48");
             Directory.CreateDirectory(AppDir);
             foreach (string file in Directory.GetFiles(build))
                 File.Copy(file, Path.Combine(AppDir, Path.GetFileName(file)));
@@ -50,7 +50,7 @@ namespace ExpoAcc.Tests
         public string Sample(string name)
         {
             string path = Path.Combine(Root, name);
-            File.Copy(Path.Combine(RepoRoot, "003_ExpoAcc", "samples", name), path);
+            File.Copy(Path.Combine(RepoRoot, "ExpoAcc", "samples", name), path);
             return path;
         }
 
