@@ -1374,7 +1374,7 @@ namespace ExpoAcc
 
             // Turns a literal backslash-n sequence in the text into a real line break.
             Msg = Msg.Replace(@"\n", "\r\n");
-            MessageBox.Show(Msg, "Expo Access", MessageBoxButtons.OK, Icon);
+            MessageBox.Show(Msg, MyApp.APPLICATION_TITLE, MessageBoxButtons.OK, Icon);
         }
 
         #endregion
@@ -1392,7 +1392,7 @@ namespace ExpoAcc
             Application.DoEvents();
 
             // Imposto il testo nel TitolForm 
-            AppTitleLabel.Text = string.Format("{0} v.{1}", "Expo Access", My.MyProject.Application.Info.Version.ToString(3));
+            AppTitleLabel.Text = string.Format("{0} v.{1}", MyApp.APPLICATION_TITLE, My.MyProject.Application.Info.Version.ToString(3));
             AppSubTitleLabel.Text = "Inizializzazione in corso...";
             Text = AppTitleLabel.Text;
 

@@ -308,7 +308,7 @@ namespace ExpoAcc
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoOptimization | System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void ExecExport(ExpoAcc.AccessExport.ExportService.ReportProgressDelegate reportProgressDelegate, ApplicationParametersInfo AppParams, string NomeFile, bool FlagWEB, ref string GeneratedTerminalData, ref string GeneratedTerminalFileName)
 		{
-			int Conta = default;
+			int Conta = 0;
 			string dd = string.Empty;
 			bool ok = false;
 			
@@ -432,10 +432,10 @@ namespace ExpoAcc
 					
 					if ((reportProgressDelegate != null))
 					{
-						var argstatus = ExpoAcc.AccessExport.ExportService.ExportStatuses.DatabaseCompacting;
-						long argCurrentLine = 0L;
-						int argTotalLinesCount = 0;
-						reportProgressDelegate(ref argstatus, ref argCurrentLine, ref argTotalLinesCount);
+						var status = ExpoAcc.AccessExport.ExportService.ExportStatuses.DatabaseCompacting;
+						long currentLine = 0L;
+						int totalLinesCount = 0;
+						reportProgressDelegate(ref status, ref currentLine, ref totalLinesCount);
 					}
 					DeleteTempDbAnCompact(AppParams.TipoEsportazione, AppParams.FilePathWhereSave, ref AppParams.NomeDB);
 					
@@ -444,18 +444,12 @@ namespace ExpoAcc
 						CreaServizi(ref AppParams.NomeDB, 1);
 					}
 					
-					int endapply;
-					if (!AppParams.CommandLineMode && AppParams.EsportazioneGenerica) {
-						endapply = 1;
-					} else {
-						endapply = 0;
-					}
-					if (endapply != 0)
+					if (!AppParams.CommandLineMode && AppParams.EsportazioneGenerica)
 					{
-						var argstatus1 = ExpoAcc.AccessExport.ExportService.ExportStatuses.ShowStatistics;
-						long argCurrentLine1 = 0L;
-						int argTotalLinesCount1 = 0;
-						reportProgressDelegate(ref argstatus1, ref argCurrentLine1, ref argTotalLinesCount1);
+						var status = ExpoAcc.AccessExport.ExportService.ExportStatuses.ShowStatistics;
+						long currentLine = 0L;
+						int totalLinesCount = 0;
+						reportProgressDelegate(ref status, ref currentLine, ref totalLinesCount);
 						LanciaStatistiche(AppParams.TipoEsportazione, FlagWEB, NomeFile);
 					}
 				}
@@ -788,7 +782,7 @@ namespace ExpoAcc
 				return;
 			}
 			Msg = Msg.Replace("\\n", Constants.vbCrLf);
-			MessageBox.Show(Msg, "Expo Access", MessageBoxButtons.OK, Icon);
+			MessageBox.Show(Msg, MyApp.APPLICATION_TITLE, MessageBoxButtons.OK, Icon);
 		}
 		#endregion
 		#region "Background Worker Events"
@@ -1000,15 +994,13 @@ namespace ExpoAcc
 					{
 						MyApp.ProgressDialog.ReportError("Esportazione", "Operazione fallita a causa di un errore imprevisto.");
 						MyApp.Logs.AppendError(Info.RaisedException);
-						int waitduration = !MyApp.AppParams.CommandLineMode && DateTime.Now.Subtract(StartTime).TotalSeconds < 2 ? 1 : 0;
-						if (waitduration != 0)
+						if (!MyApp.AppParams.CommandLineMode && DateTime.Now.Subtract(StartTime).TotalSeconds < 2)
 						{
-							int i = 1;
-							do {
+							for (int i = 1; i <= 4; i++)
+							{
 								System.Threading.Thread.Sleep(500);
 								Application.DoEvents();
-								i = checked(i + 1);
-							} while (i != 4 + 1);
+							}
 						}
 						MyApp.ProgressDialog.Hide();
 						if (Info.RaisedException is ExpoAcc.AccessExport.InvalidAccFileHeaderException)
@@ -1029,21 +1021,14 @@ namespace ExpoAcc
 					{
 						MyApp.ProgressDialog.ReportProgress("Esportazione", "Operazione completata con successo.", string.Empty, 0);
 						Application.DoEvents();
-						int closeapply;
-						if (!AppParams.CommandLineMode && AppParams.EsportazioneGenerica) {
-							closeapply = 0;
-						} else {
-							closeapply = 1;
-						}
-						if (closeapply != 0)
+						if (AppParams.CommandLineMode || !AppParams.EsportazioneGenerica)
 						{
-							int i = 3;
-							do {
+							for (int i = 3; i >= 1; i--)
+							{
 								MyApp.ProgressDialog.ReportProgress("Esportazione", "Operazione completata con successo.", string.Format("Chiusura in {0} secondi", i), 0);
 								Application.DoEvents();
 								System.Threading.Thread.Sleep(1000);
-								i = checked(i + (-1));
-							} while (i != -1 + 1);
+							}
 							Application.DoEvents();
 						}
 						break;
