@@ -170,7 +170,7 @@ namespace ExpoAcc.AccessExport
                     //Inizializzo l'oggetto di lettura del file
                     AccReader.Initialize();
 
-                    #region Employee note
+                    #region Header log
 
                     StringBuilder sb = new StringBuilder();
                     sb.AppendLine(String.Format("Inizio copia del file: '{0}'...", this._InputFilePath));
